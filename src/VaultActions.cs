@@ -262,7 +262,7 @@ namespace Librarian
                 Constants.VaultRootString : libDirectory + "/";
             foreach (string localPath in localPaths)
             {
-                if (Directory.Exists(localPath))
+                if (System.IO.Directory.Exists(localPath))
                 {
                     List<string> files;
                     List<string> localFolders;
@@ -315,7 +315,7 @@ namespace Librarian
             // Every dropped path is taken relative to the folder holding the first path, so all
             // dragged items are expected to share that parent. For C:\a\b.txt the containing
             // folder is C:\a.
-            string containingFolder = firstLocalFile.Substring(0, firstLocalFile.LastIndexOf('\\'));
+            string containingFolder = firstLocalFile.Substring(0, firstLocalFile.LastIndexOf(Path.DirectorySeparatorChar));
 
             // Create a file map, associating local and domain/vault file names
             Dictionary<string, string> fileMap;
@@ -813,9 +813,9 @@ namespace Librarian
             folders = new List<string>(); 
 
             // Bound to members defined above
-            foo(files, Directory.GetFiles(directory, "*", System.IO.SearchOption.AllDirectories));
+            foo(files, System.IO.Directory.GetFiles(directory, "*", System.IO.SearchOption.AllDirectories));
             // Every nested subfolder is listed, so empty folders can be recreated in the library.
-            foo(folders, Directory.GetDirectories(directory, "*", System.IO.SearchOption.AllDirectories));
+            foo(folders, System.IO.Directory.GetDirectories(directory, "*", System.IO.SearchOption.AllDirectories));
 
             // Add top level folder
             folders.Add(directory);

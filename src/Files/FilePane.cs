@@ -1753,8 +1753,8 @@ namespace Librarian.Files
 					string recoveredFile = Utility.CreateTempOpenFileName(item.Path);
 					try
 					{
-						if (!Directory.Exists(Path.GetDirectoryName(recoveredFile)))
-						{ Directory.CreateDirectory(Path.GetDirectoryName(recoveredFile)); }
+						if (!System.IO.Directory.Exists(Path.GetDirectoryName(recoveredFile)))
+						{ System.IO.Directory.CreateDirectory(Path.GetDirectoryName(recoveredFile)); }
 						byte[] bytes = null;
 						if (item.ContainsKey(VaultItem.Property.FileData))
 						{ bytes = item.FileData; }
