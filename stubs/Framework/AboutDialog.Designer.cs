@@ -1,3 +1,5 @@
+// Replaces Seagull.Framework.About.AboutDialog (working replacement): the dialog's controls;
+// their texts and layout are in AboutDialog.resx.
 namespace Seagull.Framework.About
 {
     partial class AboutDialog
