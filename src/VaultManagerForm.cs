@@ -1555,7 +1555,7 @@ namespace Librarian
         /// </summary>
         private void OnAddressChanged()
         {
-            addressComboBox.Text = addressComboBox.Text.Replace(Path.DirectorySeparatorChar, '/');
+            addressComboBox.Text = addressComboBox.Text.Replace('\\', '/');
             addressComboBox.Text = addressComboBox.Text.Replace(Path.AltDirectorySeparatorChar, '/');
             if (!addressComboBox.Text.StartsWith(Constants.VaultRootString, StringComparison.InvariantCultureIgnoreCase))
             {

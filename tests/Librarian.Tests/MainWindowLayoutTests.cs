@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AxXtremeDockingPane;
+using Librarian.Controls;
+using Seagull.Librarian.Core;
+using XtremeDockingPane;
+using Xunit;
+
+namespace Librarian.Tests
+{
+    public class MainWindowLayoutTests
+    {
+        private const string TestView = "MainWindowLayoutTests";
+
+        private static T Field<T>(VaultManagerForm form, string name)
+        {
+            return (T)typeof(VaultManagerForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        private static void Invoke(VaultManagerForm form, string handler, object sender, EventArgs e)
+        {
+            typeof(VaultManagerForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { sender, e });
+        }
+
+        /// <summary>
+        /// Opens the View menu as the user does (its DropDownOpening sets the pane checks), then
+        /// clicks the item.
+        /// </summary>
+        private static void ClickViewItem(VaultManagerForm form, string item)
+        {
+            Invoke(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
+            Field<ToolStripMenuItem>(form, item).PerformClick();
+        }
+
+        /// <summary>
+        /// Types the address and presses Enter in the address bar.
+        /// </summary>
+        private static void EnterAddress(VaultManagerForm form, string address)
+        {
+            ToolStripComboBox box = Field<ToolStripComboBox>(form, "addressComboBox");
+            box.Text = address;
+            Invoke(form, "addressComboBox_KeyDown", box, new KeyEventArgs(Keys.Return));
+            ProgramFixture.DoEvents(100);
+        }
+
+        /// <summary>
+        /// Puts the built-in layout back before closing, since closing saves the view that the next
+        /// test's window starts from.
+        /// </summary>
+        private static void Close(VaultManagerForm form)
+        {
+            form.LoadView(ViewSettings.DefaultView);
+            form.Close();
+        }
+
+        [Fact]
+        public void SavedViewLoadsBack_ClosedPaneAddressBarAndDeletedItems()
+        {
+            using (new TestVault())
+            {
+                VaultManagerForm form = ProgramFixture.OpenMainForm();
+                try
+                {
+                    AxDockingPane dockingPane = Field<AxDockingPane>(form, "dockingPane");
+                    ToolStrip addressStrip = Field<ToolStrip>(form, "addressStrip");
+                    ToolStripMenuItem historyItem = Field<ToolStripMenuItem>(form, "vaultMenu_View_FileHistoryPane");
+                    form.LoadView(ViewSettings.DefaultView);
+                    ProgramFixture.DoEvents(100);
+
+                    // The panes lie as the form creates them: Folders left, Files right, File
+                    // History below Files, each holding its control; they follow the window's width.
+                    Assert.True(form.DirectoryPane.Visible && form.FilesPane.Visible && form.HistoryPane.Visible);
+                    Func<Control, System.Drawing.Rectangle> bounds = c => dockingPane.RectangleToClient(c.RectangleToScreen(c.ClientRectangle));
+                    Assert.True(bounds(form.DirectoryPane).Right <= bounds(form.FilesPane).Left);
+                    Assert.True(bounds(form.FilesPane).Bottom <= bounds(form.HistoryPane).Top);
+                    Assert.Equal(bounds(form.FilesPane).Left, bounds(form.HistoryPane).Left);
+                    int filesWidth = form.FilesPane.Width;
+                    form.Width += 150;
+                    ProgramFixture.DoEvents(100);
+                    Assert.True(form.FilesPane.Width > filesWidth);
+
+                    ClickViewItem(form, "vaultMenu_View_FileHistoryPane");
+                    ClickViewItem(form, "vaultMenu_View_AddressBar");
+                    ClickViewItem(form, "vaultMenu_View_ShowDeletedItemsToolStripMenuItem");
+                    ProgramFixture.DoEvents(100);
+                    Assert.False(form.HistoryPane.Visible);
+                    form.SaveView(TestView);
+
+                    form.LoadView(ViewSettings.DefaultView);
+                    ProgramFixture.DoEvents(100);
+                    Assert.True(form.HistoryPane.Visible && addressStrip.Visible);
+                    Assert.False(form.ShowDeletedItems);
+
+                    form.LoadView(TestView);
+                    ProgramFixture.DoEvents(100);
+                    Pane history = dockingPane.FindPane(3);
+                    Assert.True(history.Closed);
+                    Assert.False(form.HistoryPane.Visible);
+                    Assert.False(addressStrip.Visible);
+                    Assert.True(form.ShowDeletedItems);
+                    Assert.True(Field<ToolStripMenuItem>(form, "vaultMenu_View_ShowDeletedItemsToolStripMenuItem").Checked);
+                    Assert.Equal(Properties.Resources.historyPaneTitle, history.Title);
+                    Invoke(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
+                    Assert.False(historyItem.Checked);
+
+                    // Reopened from the menu, the same pane shows its control again.
+                    ClickViewItem(form, "vaultMenu_View_FileHistoryPane");
+                    ProgramFixture.DoEvents(100);
+                    Assert.Same(history, dockingPane.FindPane(3));
+                    Assert.False(history.Closed);
+                    Assert.True(form.HistoryPane.Visible);
+                }
+                finally
+                {
+                    Close(form);
+                }
+            }
+        }
+
+        [Fact]
+        public void AddressBarEnter_SelectsFolderOrFileAndRefusesUnknownPath()
+        {
+            using (new TestVault())
+            {
+                Vault.MakeDirectory("vault://Docs");
+                VaultItem file = new VaultItem();
+                file.FileData = new byte[] { 1, 2, 3 };
+                Vault.Put("vault://Docs/a.txt", file);
+                VaultManagerForm form = ProgramFixture.OpenMainForm();
+                // Answers every warning as it comes, so that a wrong refusal fails the test.
+                List<Form> warnings = new List<Form>();
+                Timer timer = new Timer();
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    Form warning = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible);
+                    if (warning != null && !warnings.Contains(warning))
+                    {
+                        warnings.Add(warning);
+                        warning.Controls.OfType<Button>().First().PerformClick();
+                    }
+                };
+                timer.Start();
+                try
+                {
+                    // A folder, typed without the root.
+                    EnterAddress(form, "Docs");
+                    Assert.Equal("vault://Docs", form.DirectoryPane.SelectedDirectory);
+
+                    // A file, typed with a backslash, from another folder: its folder, then the file.
+                    form.DirectoryPane.SelectRootNode();
+                    ProgramFixture.DoEvents(100);
+                    EnterAddress(form, @"vault://Docs\a.txt");
+                    Assert.Empty(warnings);
+                    Assert.Equal("vault://Docs", form.DirectoryPane.SelectedDirectory);
+                    ProgramFixture.WaitFor(() => form.FilesPane.CurrentSelection.Any(i => i.Path == "vault://Docs/a.txt"));
+
+                    // An unknown path: a warning, and the selection stays.
+                    EnterAddress(form, "Nowhere");
+                    Assert.Single(warnings);
+                    Assert.Equal("vault://Nowhere", Field<ToolStripComboBox>(form, "addressComboBox").Text);
+                    Assert.Equal("vault://Docs", form.DirectoryPane.SelectedDirectory);
+                }
+                finally
+                {
+                    timer.Dispose();
+                    Close(form);
+                }
+            }
+        }
+
+        [Fact]
+        public void UpdateAddressBar_KeepsTwentyAndMovesARepeatedOneToTheEnd()
+        {
+            using (new TestVault())
+            {
+                VaultManagerForm form = ProgramFixture.OpenMainForm();
+                try
+                {
+                    // Added newest-first in sort order, so that the oldest one removed never sorts
+                    // before the selected one: under Mono that removal moves the sorted combo's
+                    // selection and raises SelectedIndexChanged, which navigates.
+                    for (int i = 20; i >= 0; i--)
+                    {
+                        form.UpdateAddressBar("F" + i.ToString("00"));
+                    }
+                    List<string> recent = Field<List<string>>(form, "_recentItemList");
+                    ToolStripComboBox box = Field<ToolStripComboBox>(form, "addressComboBox");
+                    Assert.Equal(Enumerable.Range(0, 20).Select(i => "F" + (19 - i).ToString("00")), recent);
+                    Assert.Equal(20, box.Items.Count);
+                    Assert.DoesNotContain("F20", box.Items.Cast<string>());
+
+                    form.UpdateAddressBar("F10");
+                    Assert.Equal(20, recent.Count);
+                    Assert.Equal("F10", recent.Last());
+                    Assert.Equal("F19", recent.First());
+                    Assert.Equal("F10", box.Text);
+                }
+                finally
+                {
+                    Close(form);
+                }
+            }
+        }
+
+        [Fact]
+        public void TreeHelper_KeysNodesByPathAndClearKeepsTheRoot()
+        {
+            TreeView tree = new TreeView();
+            TreeControlHelper helper = new TreeControlHelper(tree);
+            Assert.NotNull(tree.ImageList);
+            TreeNode root = helper.RootNode;
+            Assert.Equal(Constants.VaultRootString, root.Name);
+
+            TreeNode docs = helper.AddNode(Constants.VaultRootString, "Docs");
+            TreeNode sub = helper.AddNode("vault://Docs", "Sub");
+            Assert.Equal("vault://Docs", docs.Name);
+            Assert.Same(docs, sub.Parent);
+            Assert.Same(sub, tree.Nodes.Find("vault://Docs/Sub", true).Single());
+            Assert.Null(helper.AddNode("vault://Missing", "X"));
+
+            helper.Clear();
+            Assert.Same(root, helper.RootNode);
+            Assert.Same(root, tree.Nodes.Cast<TreeNode>().Single());
+            Assert.Empty(root.Nodes);
+        }
+    }
+}
