@@ -1,5 +1,6 @@
-// Replaces Seagull.Framework.About.AboutDialog (working replacement): the dialog's controls;
-// their texts and layout are in AboutDialog.resx.
+// Replaces Seagull.Framework.About.AboutDialog (working replacement): the dialog's controls,
+// texts and layout. They are set here rather than in a .resx, since the stubs project names its
+// embedded resources after its folders, not after the form's namespace.
 namespace Seagull.Framework.About
 {
     partial class AboutDialog
@@ -30,7 +31,6 @@ namespace Seagull.Framework.About
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AboutDialog));
             this.titleLabel = new System.Windows.Forms.Label();
             this.assembliesListView = new System.Windows.Forms.ListView();
             this.nameColumnHeader = new System.Windows.Forms.ColumnHeader();
@@ -40,42 +40,50 @@ namespace Seagull.Framework.About
             // 
             // titleLabel
             // 
-            resources.ApplyResources(this.titleLabel, "titleLabel");
+            this.titleLabel.Dock = System.Windows.Forms.DockStyle.Top;
             this.titleLabel.Name = "titleLabel";
+            this.titleLabel.Size = new System.Drawing.Size(384, 40);
+            this.titleLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // assembliesListView
             // 
             this.assembliesListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
             this.nameColumnHeader,
             this.versionColumnHeader});
-            resources.ApplyResources(this.assembliesListView, "assembliesListView");
+            this.assembliesListView.Dock = System.Windows.Forms.DockStyle.Fill;
             this.assembliesListView.FullRowSelect = true;
             this.assembliesListView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
             this.assembliesListView.Name = "assembliesListView";
+            this.assembliesListView.TabIndex = 0;
             this.assembliesListView.UseCompatibleStateImageBehavior = false;
             this.assembliesListView.View = System.Windows.Forms.View.Details;
             // 
             // nameColumnHeader
             // 
-            resources.ApplyResources(this.nameColumnHeader, "nameColumnHeader");
+            this.nameColumnHeader.Text = "Assembly";
+            this.nameColumnHeader.Width = 250;
             // 
             // versionColumnHeader
             // 
-            resources.ApplyResources(this.versionColumnHeader, "versionColumnHeader");
+            this.versionColumnHeader.Text = "Version";
+            this.versionColumnHeader.Width = 110;
             // 
             // okButton
             // 
             this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
-            resources.ApplyResources(this.okButton, "okButton");
+            this.okButton.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.okButton.Name = "okButton";
+            this.okButton.Size = new System.Drawing.Size(384, 30);
+            this.okButton.TabIndex = 1;
+            this.okButton.Text = "OK";
             this.okButton.UseVisualStyleBackColor = true;
             // 
             // AboutDialog
             // 
             this.AcceptButton = this.okButton;
-            resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.okButton;
+            this.ClientSize = new System.Drawing.Size(400, 360);
             this.Controls.Add(this.assembliesListView);
             this.Controls.Add(this.okButton);
             this.Controls.Add(this.titleLabel);
@@ -85,6 +93,7 @@ namespace Seagull.Framework.About
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.Text = "About";
             this.ResumeLayout(false);
 
         }

@@ -27,44 +27,48 @@ namespace Seagull.Framework.Utility
 
         public static void ShowGettingStartedFile()
         {
-            string file = GetSetting(GettingStartedFileKey, "the getting-started file");
+            string file = GetSetting(GettingStartedFileKey, "The getting-started file");
             if (file != null)
                 Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
         }
 
         public static void ShowTechSupport(IWin32Window owner)
         {
-            ShowPage("TechnicalSupportPage", "the technical support page");
+            ShowPage("TechnicalSupportPage", "The technical support page");
         }
 
         public static void ShowRegisterOnTheWeb()
         {
-            ShowPage("RegisterPage", "the registration page");
+            ShowPage("RegisterPage", "The registration page");
         }
 
         public static void ShowSeagullOnTheWeb()
         {
-            ShowPage("CompanyPage", "the company's web page");
+            ShowPage("CompanyPage", "The company's web page");
         }
 
         public static void ShowKnowledgeBaseOnTheWeb()
         {
-            ShowPage("KnowledgeBasePage", "the knowledge base");
+            ShowPage("KnowledgeBasePage", "The knowledge base");
         }
 
         public static void ShowTrainingVideosOnTheWeb()
         {
-            ShowPage("TrainingVideosPage", "the training videos");
+            ShowPage("TrainingVideosPage", "The training videos page");
         }
 
         /// <summary>
         /// Hands a file or an address to the desktop's opener and tells the user when that fails.
+        /// Mono's shell execute does not reach the opener on Linux, so there it is started by name.
         /// </summary>
         internal static void Open(string target)
         {
+            ProcessStartInfo info = Environment.OSVersion.Platform == PlatformID.Unix
+                ? new ProcessStartInfo("xdg-open", "\"" + target + "\"") { UseShellExecute = false }
+                : new ProcessStartInfo(target) { UseShellExecute = true };
             try
             {
-                Process.Start(target);
+                Process.Start(info)?.Dispose();
             }
             catch (Win32Exception ex)
             {
@@ -87,7 +91,7 @@ namespace Seagull.Framework.Utility
             string value = ConfigurationManager.AppSettings[key];
             if (!String.IsNullOrEmpty(value))
                 return value;
-            Support.ShowMessage(String.Format("No address is set for {0}: add the setting \"{1}\" to the appSettings of the program's configuration file.",
+            Support.ShowMessage(String.Format("{0} is not set up: add the setting \"{1}\" to the appSettings of the program's configuration file.",
                 description, key), MessageBoxIcon.Information);
             return null;
         }
