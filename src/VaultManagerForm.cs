@@ -1621,7 +1621,11 @@ namespace Librarian
                 {
                     string temp = _recentItemList[0];
                     _recentItemList.Remove(temp);
+                    // Removing an item of the sorted combo can move its selection to another
+                    // item, which must not count as navigation either.
+                    _updatingAddressBar = true;
                     addressComboBox.Items.Remove(temp);
+                    _updatingAddressBar = false;
                 }
                 _recentItemList.Add(address);
                 addressComboBox.Items.Add(address);

@@ -180,23 +180,23 @@ namespace Librarian.Tests
                 VaultManagerForm form = ProgramFixture.OpenMainForm();
                 try
                 {
-                    // Added newest-first in sort order, so that the oldest one removed never sorts
-                    // before the selected one: under Mono that removal moves the sorted combo's
-                    // selection and raises SelectedIndexChanged, which navigates.
-                    for (int i = 20; i >= 0; i--)
+                    // The oldest address sorts before the newest, so removing it from the sorted
+                    // combo moves the combo's selection; that must not navigate.
+                    for (int i = 0; i <= 20; i++)
                     {
                         form.UpdateAddressBar("F" + i.ToString("00"));
                     }
                     List<string> recent = Field<List<string>>(form, "_recentItemList");
                     ToolStripComboBox box = Field<ToolStripComboBox>(form, "addressComboBox");
-                    Assert.Equal(Enumerable.Range(0, 20).Select(i => "F" + (19 - i).ToString("00")), recent);
+                    Assert.Equal(Enumerable.Range(1, 20).Select(i => "F" + i.ToString("00")), recent);
                     Assert.Equal(20, box.Items.Count);
-                    Assert.DoesNotContain("F20", box.Items.Cast<string>());
+                    Assert.DoesNotContain("F00", box.Items.Cast<string>());
+                    Assert.Equal("F20", box.Text);
 
                     form.UpdateAddressBar("F10");
                     Assert.Equal(20, recent.Count);
                     Assert.Equal("F10", recent.Last());
-                    Assert.Equal("F19", recent.First());
+                    Assert.Equal("F01", recent.First());
                     Assert.Equal("F10", box.Text);
                 }
                 finally
