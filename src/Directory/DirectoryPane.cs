@@ -815,6 +815,7 @@ namespace Librarian.Directory
         {
             // Set drag source to none
             DragTracker.Object = null;
+            DragTracker.Source = DragTracker.SourceType.None;
 
             // Remove the highlight color from the node that was hit
             if (_previousNode != null)
@@ -1929,7 +1930,7 @@ namespace Librarian.Directory
             {
                 var path = args[1] as String;
 
-                if (String.IsNullOrEmpty(path))
+                if (!String.IsNullOrEmpty(path))
                 {
                     RefreshFilesPane(path);
                 }

@@ -699,8 +699,8 @@ namespace Librarian.History
     {
       // If the mouse was not showing we should not pop up the context menu since
       // this is likely to be a case of right arrow key being pressed which usually pops up the WinForms
-      // context menu rather than this one.
-      if (_reportHelper.ContextMenuZone == Librarian.Controls.ReportControlHelper<string>.ContextMenuZoneType.DoNotShow)
+      // context menu rather than this one. Nor with no entry selected, as every item needs one.
+      if (_reportHelper.ContextMenuZone == Librarian.Controls.ReportControlHelper<string>.ContextMenuZoneType.DoNotShow || CurrentSelection == null)
       {
         e.Cancel = true;
         return;

@@ -1,0 +1,169 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Seagull.Librarian.Core;
+using Xunit;
+using static Librarian.Tests.ProgramFixture;
+
+namespace Librarian.Tests
+{
+    /// <summary>
+    /// The Folders pane's commands, from its context menu and keys.
+    /// </summary>
+    public class FolderCommandTests : CommandTestBase
+    {
+        private TreeView Tree
+        {
+            get { return Field<TreeView>(Form.DirectoryPane, "directoryTreeView"); }
+        }
+
+        private TreeNode Node(string path)
+        {
+            WaitFor(() => Tree.Nodes.Find(path, true).Length > 0);
+            return Tree.Nodes.Find(path, true)[0];
+        }
+
+        private void EndLabelEdit(TreeNode node, string label)
+        {
+            Call(Form.DirectoryPane, "directoryTreeView_AfterLabelEdit", Tree, new NodeLabelEditEventArgs(node, label));
+        }
+
+        [Fact]
+        public void AddFiles_PutsTheChosenFilesWithCommentStateAndLock_OkWaitingForARequiredComment()
+        {
+            AddWorkflow();
+            new VaultSettings { RequireCommentOnCheckIn = true }.Save();
+            LocalFile("a.txt", "alpha");
+            LocalFile("b.txt", "beta");
+            Open();
+            bool okBeforeComment = true;
+            Respond(fileDialog =>
+            {
+                Click("okButton", submit =>
+                {
+                    okBeforeComment = Find<Button>(submit, "okButton").Enabled;
+                    Find<TextBox>(submit, "commentBox").Text = "first";
+                    Find<CheckBox>(submit, "keepCheckedOutBox").Checked = true;
+                });
+                Find<TextBox>(fileDialog, "folderBox").Text = Local;
+                Find<TextBox>(fileDialog, "nameBox").Text = "\"a.txt\" \"b.txt\"";
+                Find<Button>(fileDialog, "okButton").PerformClick();
+            });
+
+            Form.DirectoryPane.AddFiles();
+
+            WaitFor(() => Vault.Exists(Root + "b.txt"));
+            Assert.False(okBeforeComment);
+            VaultItem item = Vault.Get(Root + "a.txt", VaultItem.Property.Comment);
+            Assert.Equal(new object[] { "alpha", "first", "Draft", true, System.Security.Principal.WindowsIdentity.GetCurrent().Name },
+                new object[] { Content(Root + "a.txt"), item.Comment, item.State, item.Locked, item.LockUser });
+        }
+
+        [Fact]
+        public void DroppingAFolderFromTheDesktop_AddsItWithItsSubfoldersEmptyOnesToo()
+        {
+            LocalFile(Path.Combine("Labels", "Sub", "x.txt"), "x");
+            System.IO.Directory.CreateDirectory(Path.Combine(Local, "Labels", "Empty"));
+            Open();
+            TreeNode root = Node(Root);
+            Point onRoot = Tree.PointToScreen(new Point(root.Bounds.X + 5, root.Bounds.Y + 5));
+            DataObject data = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(Local, "Labels") });
+            Submit("dropped");
+
+            Call(Form.DirectoryPane, "directoryTreeView_DragDrop", Tree,
+                new DragEventArgs(data, 0, onRoot.X, onRoot.Y, DragDropEffects.All, DragDropEffects.Copy));
+
+            WaitFor(() => Vault.Exists(Root + "Labels/Empty"));
+            Assert.Equal("x", Content(Root + "Labels/Sub/x.txt"));
+        }
+
+        [Fact]
+        public void NewFolder_TakesANumberedNameWhenTheNameIsTaken_AndRefusesReservedCharacters()
+        {
+            Vault.MakeDirectory(Root + Properties.Resources.newFolderName);
+            Open();
+            Click("OK");
+            Call(Form.DirectoryPane, "directoryMenu_CreateDirectory_Click", null, EventArgs.Empty);
+            TreeNode node = Form.DirectoryPane.CurrentSelected.Nodes.Find(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 1), false)[0];
+
+            EndLabelEdit(node, "Bad*Name");
+            DoEvents(300);
+            Assert.False(Vault.Exists(Root + "Bad*Name"));
+            EndLabelEdit(node, null);
+
+            Assert.True(Vault.Exists(node.Name));
+        }
+
+        [Fact]
+        public void Rename_MovesTheFolderToItsNewName()
+        {
+            Vault.MakeDirectory(Root + "Old");
+            Open();
+            Tree.SelectedNode = Node(Root + "Old");
+
+            Form.DirectoryPane.RenameSelectedDirectory(false);
+            EndLabelEdit(Tree.SelectedNode, "New");
+
+            Assert.True(Vault.Exists(Root + "New"));
+            Assert.False(Vault.Exists(Root + "Old"));
+        }
+
+        [Fact]
+        public void Delete_AsksFirst_CancelLeavesTheFolder_OkDeletesIt_TheRootIsRefused()
+        {
+            Vault.MakeDirectory(Root + "Labels");
+            Open();
+            Tree.SelectedNode = Node(Root + "Labels");
+
+            Click("Cancel");
+            Form.DirectoryPane.DeleteDirectory();
+            Assert.False(Vault.Get(Root + "Labels", VaultItem.Property.Deleted).IsDeleted);
+
+            Click("OK");
+            Form.DirectoryPane.DeleteDirectory();
+            Assert.True(Vault.Get(Root + "Labels", VaultItem.Property.Deleted).IsDeleted);
+
+            string refusal = null;
+            Click("OK", box => refusal = box.Text);
+            Tree.SelectedNode = Node(Root);
+            Form.DirectoryPane.DeleteDirectory();
+            Assert.Equal(Seagull.Librarian.Core.Identity.Product.Name, refusal);
+        }
+
+        [Fact]
+        public void Undelete_BringsADeletedFolderBack_PurgeRemovesOneForGoodOnceConfirmed()
+        {
+            Vault.MakeDirectory(Root + "Back");
+            Vault.MakeDirectory(Root + "Gone");
+            Vault.Delete(Root + "Back");
+            Vault.Delete(Root + "Gone");
+            Open();
+            Form.ShowDeletedItems = true;
+            Form.RefreshView(false);
+
+            Tree.SelectedNode = Node(Root + "Back");
+            Form.DirectoryPane.UndeleteDirectory();
+            Tree.SelectedNode = Node(Root + "Gone");
+            Click("okButton");
+            Call(Form.DirectoryPane, "directoryMenuPurge_Click", null, EventArgs.Empty);
+
+            Assert.False(Vault.Get(Root + "Back", VaultItem.Property.Deleted).IsDeleted);
+            Assert.False(Vault.Exists(Root + "Gone"));
+        }
+
+        [Fact]
+        public void Properties_OfAFolder_RenameItWhenANewNameIsGiven()
+        {
+            Vault.MakeDirectory(Root + "Old");
+            Open();
+            Tree.SelectedNode = Node(Root + "Old");
+            Click("okButton", properties => Find<TextBox>(properties, "nameBox").Text = "New");
+
+            Call(Form.DirectoryPane, "propertiesToolStripMenuItem_Click", null, EventArgs.Empty);
+
+            Assert.True(Vault.Exists(Root + "New"));
+            Node(Root + "New");
+        }
+    }
+}
