@@ -132,18 +132,7 @@ namespace Librarian.Tests
                 VaultManagerForm form = ProgramFixture.OpenMainForm();
                 // Answers every warning as it comes, so that a wrong refusal fails the test.
                 List<Form> warnings = new List<Form>();
-                Timer timer = new Timer();
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    Form warning = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible);
-                    if (warning != null && !warnings.Contains(warning))
-                    {
-                        warnings.Add(warning);
-                        warning.Controls.OfType<Button>().First().PerformClick();
-                    }
-                };
-                timer.Start();
+                Timer timer = ProgramFixture.AnswerEvery(form, warnings);
                 try
                 {
                     // A folder, typed without the root.
@@ -178,6 +167,8 @@ namespace Librarian.Tests
             using (new TestVault())
             {
                 VaultManagerForm form = ProgramFixture.OpenMainForm();
+                List<Form> warnings = new List<Form>();
+                Timer timer = ProgramFixture.AnswerEvery(form, warnings);
                 try
                 {
                     // The oldest address sorts before the newest, so removing it from the sorted
@@ -192,6 +183,8 @@ namespace Librarian.Tests
                     Assert.Equal(20, box.Items.Count);
                     Assert.DoesNotContain("F00", box.Items.Cast<string>());
                     Assert.Equal("F20", box.Text);
+                    ProgramFixture.DoEvents(200);
+                    Assert.Empty(warnings);
 
                     form.UpdateAddressBar("F10");
                     Assert.Equal(20, recent.Count);
@@ -201,6 +194,7 @@ namespace Librarian.Tests
                 }
                 finally
                 {
+                    timer.Dispose();
                     Close(form);
                 }
             }

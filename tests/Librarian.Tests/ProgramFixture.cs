@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
@@ -19,10 +21,36 @@ namespace Librarian.Tests
         public static VaultManagerForm OpenMainForm(bool validTrial = true)
         {
             VaultManagerForm form = new VaultManagerForm(BtEdition.EnterpriseAutomation, validTrial, false);
+            CloseForgottenDialogs(form);
             form.Show();
             WaitFor(() => form.IsPopulated && form.DirectoryPane.CurrentSelected != null);
             DoEvents(200);
             return form;
+        }
+
+        /// <summary>
+        /// A dialog that no test answers would block the run: while the main window is open, any
+        /// other window still shown after 30 seconds is closed, so that the test fails instead.
+        /// </summary>
+        private static void CloseForgottenDialogs(VaultManagerForm mainForm)
+        {
+            Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 1000;
+            timer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (open == mainForm || !open.Visible)
+                        continue;
+                    if (!seen.ContainsKey(open))
+                        seen[open] = DateTime.UtcNow;
+                    else if (DateTime.UtcNow - seen[open] > TimeSpan.FromSeconds(30))
+                        open.Close();
+                }
+            };
+            mainForm.FormClosed += delegate { timer.Dispose(); };
+            timer.Start();
         }
 
         /// <summary>
@@ -52,6 +80,27 @@ namespace Librarian.Tests
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
+        }
+
+        /// <summary>
+        /// Answers every other window shown while the main window is open with its first button,
+        /// and lists each, so that a test can count the warnings it got.
+        /// </summary>
+        public static System.Windows.Forms.Timer AnswerEvery(Form mainForm, List<Form> answered)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != mainForm && f.Visible);
+                if (dialog != null && !answered.Contains(dialog))
+                {
+                    answered.Add(dialog);
+                    dialog.Controls.OfType<Button>().First().PerformClick();
+                }
+            };
+            timer.Start();
+            return timer;
         }
 
         /// <summary>

@@ -23,32 +23,34 @@ namespace Librarian.Tests
         {
             using (new TestVault())
             {
-                PutLabels();
+                // An extension of its own: the icons of a file type are registered with the first
+                // list that shows one in this process.
+                PutLabels(".lbl");
                 VaultManagerForm form = OpenLabels();
                 try
                 {
                     AxReportControl list = FileList(form);
                     Assert.Equal(new[] { 0, 1, 2, 3, 4 }, list.Columns.Where(c => c.Visible).Select(c => c.ItemIndex).OrderBy(i => i));
-                    Assert.Equal(new[] { "a.txt", "B.btw", "c.btw" }, Names(list));
+                    Assert.Equal(new[] { "a.txt", "B.lbl", "c.lbl" }, Names(list));
                     ReportRecord b = list.Rows.ElementAt(1).Record;
                     Assert.Equal(2, b[1].Value);
                     Assert.Equal(Utility.ToHumanReadableBytes(3000), b[2].Value);
 
                     // A click on the Size header sorts by bytes, not by the text shown.
                     ClickHeader(list, 2);
-                    Assert.Equal(new[] { "a.txt", "c.btw", "B.btw" }, Names(list));
+                    Assert.Equal(new[] { "a.txt", "c.lbl", "B.lbl" }, Names(list));
 
                     // A file checked out gets the checked icon (registered with the list) and a
                     // tooltip; a new revision shows in its row; a deleted file leaves.
                     int icon = b[0].Icon;
-                    Vault.Lock(Folder + "/B.btw");
+                    Vault.Lock(Folder + "/B.lbl");
                     Put(Folder + "/a.txt", 10, "second a");
-                    Vault.Delete(Folder + "/c.btw");
+                    Vault.Delete(Folder + "/c.lbl");
                     form.FilesPane.RefreshView();
                     ProgramFixture.WaitFor(() => Names(list).Length == 2 && b[0].Icon != icon);
                     Assert.Equal(icon & 0xFFFF | 1 << 20, b[0].Icon);
                     Assert.False(string.IsNullOrEmpty(b[0].Tooltip));
-                    ListViewItem item = Items(list).Single(i => i.Text == "B.btw");
+                    ListViewItem item = Items(list).Single(i => i.Text == "B.lbl");
                     Assert.True(item.ListView.SmallImageList.Images.ContainsKey(item.ImageKey));
                     Assert.Equal(2, list.Rows.Single(r => "a.txt".Equals(r.Record[0].Value)).Record[1].Value);
 
@@ -243,13 +245,13 @@ namespace Librarian.Tests
         /// Labels/B.btw (revisions 1 and 2, 3000 bytes), a.txt (5 bytes) and c.btw (30 bytes): the
         /// names sort differently with and without case, the sizes by bytes and by text.
         /// </summary>
-        private static void PutLabels()
+        private static void PutLabels(string extension = ".btw")
         {
             Vault.MakeDirectory(Folder);
-            Put(Folder + "/B.btw", 2000, "first b");
+            Put(Folder + "/B" + extension, 2000, "first b");
             Put(Folder + "/a.txt", 5, "first a");
-            Put(Folder + "/c.btw", 30, "first c");
-            Put(Folder + "/B.btw", 3000, "second b");
+            Put(Folder + "/c" + extension, 30, "first c");
+            Put(Folder + "/B" + extension, 3000, "second b");
         }
 
         private static void Put(string path, int size, string comment)
