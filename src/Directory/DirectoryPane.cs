@@ -276,6 +276,10 @@ namespace Librarian.Directory
                 return;
             }
 
+            // Under Mono, removing the selected node leaves the tree without a selection, and
+            // ApplyChanges takes no changes then; the parent takes the selection instead.
+            if (nodes[0].IsSelected)
+                directoryTreeView.SelectedNode = nodes[0].Parent;
             nodes[0].Remove();
         }
 

@@ -94,9 +94,6 @@ namespace Librarian.Tests
                 ProgramFixture.WaitFor(() => !Ui.Folders(form).Contains("vault://Box"));
                 Assert.True(Vault.Get("vault://Box/in.btw", VaultItem.Property.Deleted).IsDeleted);
 
-                // Under Mono, removing the selected node leaves the tree without a selection, and the
-                // tree takes no changes then: the user clicks a folder first.
-                form.DirectoryPane.SelectRootNode();
                 form.ShowDeletedItems = true;
                 Ui.Refresh(form, () => Ui.Folders(form).Contains("vault://Box"));
                 Assert.True(form.DirectoryPane.SelectDirectory("vault://Box"));
