@@ -579,7 +579,9 @@ namespace Librarian.Directory
         
         private  void dragAndDropMenu_Closed(Object sender, ToolStripDropDownClosedEventArgs e)
         {
-            DragAndDropCleanUp();
+            // The menu closes before its item's Click is raised; the chosen item cleans up itself.
+            if (e.CloseReason != ToolStripDropDownCloseReason.ItemClicked)
+                DragAndDropCleanUp();
         }
 
         /// <summary>

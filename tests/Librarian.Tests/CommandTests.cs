@@ -321,12 +321,13 @@ namespace Librarian.Tests
             DragOnto(Root + "A/B", data, 2, DragDropEffects.All);
             ContextMenuStrip menu = Field<ContextMenuStrip>(Form.DirectoryPane, "dragAndDropMenu");
             Assert.True(menu.Visible);
-            menu.Items["dragAndDropMenu_Cancel"].PerformClick();
+            menu.Items["dragAndDropMenu_CopyHere"].PerformClick();
+            WaitFor(() => Vault.Exists(Root + "A/B/b.txt"));
 
             Submit("dropped");
             DragOnto(Root + "A/B", new DataObject(DataFormats.FileDrop, new[] { Path.Combine(Local, "x.txt") }), 1, DragDropEffects.Copy);
             WaitFor(() => Vault.Exists(Root + "A/B/x.txt"));
-            Assert.Equal(new[] { false, true, false }, new[] { Vault.Exists(Root + "a.txt"), Vault.Exists(Root + "b.txt"), Vault.Exists(Root + "A/B/b.txt") });
+            Assert.Equal(new[] { false, true }, new[] { Vault.Exists(Root + "a.txt"), Vault.Exists(Root + "b.txt") });
         }
 
         [Fact]
