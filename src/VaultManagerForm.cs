@@ -1337,9 +1337,10 @@ namespace Librarian
 
         /// <summary>
         /// Refuses a paste that would put a folder inside itself or inside one of its own
-        /// subfolders. The prefix test ignores case. Example with root R: the copied node is named
-        /// R/A with text A. Pasting into R/A gives R/A/A, which starts with R/A, so it is refused.
-        /// Pasting into R/B gives R/B/A, which is allowed.
+        /// subfolders. The prefix test ignores case and compares whole folder names. Example with
+        /// root R: the copied node is named R/A with text A. Pasting into R/A gives R/A/A, which is
+        /// under R/A, so it is refused. Pasting into R/B or R/AB gives R/B/A or R/AB/A, which is
+        /// allowed.
         /// </summary>
         public static bool CopyPasteIsValidFolderLocation(TreeNode copySelectionTree, String selectedDirectory)
         {
@@ -1356,7 +1357,7 @@ namespace Librarian
                     originalParentName += "/";
                 originalParentName += copySelectionTree.Text;
 
-                return !originalParentName.StartsWith(CopySourcePath, StringComparison.InvariantCultureIgnoreCase);
+                return !(originalParentName + "/").StartsWith(CopySourcePath + "/", StringComparison.InvariantCultureIgnoreCase);
                 }
             catch
             {

@@ -352,8 +352,8 @@ namespace Librarian.Tests
         {
             TreeNode folder = new TreeNode("A") { Name = Root + "A" };
 
-            Assert.Equal(new[] { false, false, true, true, false },
-                new[] { Root + "A", Root + "A/Sub", Root + "B", Root + "B/A" , null }.Select(d => VaultManagerForm.CopyPasteIsValidFolderLocation(folder, d)).ToArray());
+            Assert.Equal(new[] { false, false, true, true, true, false },
+                new[] { Root + "A", Root + "A/Sub", Root + "B", Root + "B/A", Root + "AB", null }.Select(d => VaultManagerForm.CopyPasteIsValidFolderLocation(folder, d)).ToArray());
             Assert.True(VaultManagerForm.CopyPasteIsValidFolderLocation(null, Root + "A"));
         }
 
