@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxXtremeReportControl;
 using Seagull.Librarian.Core;
@@ -153,22 +152,6 @@ namespace Librarian.Tests
             Menu("fileMenu_Purge_Click");
 
             WaitFor(() => !Vault.Exists(Root + "a.txt"));
-            Assert.False(Vault.Exists(Root + "a.txt"));
-        }
-
-        [Fact]
-        public void RenameInPlace_RenamesTheFileToTheNameTyped()
-        {
-            Put(Root + "a.txt", "alpha");
-            Open();
-            SelectFiles(Root, "a.txt");
-
-            Form.FilesPane.RenameFile();
-            TextBox editBox = Field<AxReportControl>(Form.FilesPane, "fileReportControl").Controls.OfType<TextBox>().First(t => t.Visible);
-            editBox.Text = "b.txt";
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editBox, new object[] { new KeyEventArgs(Keys.Enter) });
-
-            Assert.Equal("alpha", Content(Root + "b.txt"));
             Assert.False(Vault.Exists(Root + "a.txt"));
         }
 

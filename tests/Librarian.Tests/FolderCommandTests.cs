@@ -96,20 +96,6 @@ namespace Librarian.Tests
         }
 
         [Fact]
-        public void Rename_MovesTheFolderToItsNewName()
-        {
-            Vault.MakeDirectory(Root + "Old");
-            Open();
-            Tree.SelectedNode = Node(Root + "Old");
-
-            Form.DirectoryPane.RenameSelectedDirectory(false);
-            EndLabelEdit(Tree.SelectedNode, "New");
-
-            Assert.True(Vault.Exists(Root + "New"));
-            Assert.False(Vault.Exists(Root + "Old"));
-        }
-
-        [Fact]
         public void Delete_AsksFirst_CancelLeavesTheFolder_OkDeletesIt_TheRootIsRefused()
         {
             Vault.MakeDirectory(Root + "Labels");

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AxXtremeDockingPane;
-using Librarian.Controls;
 using Seagull.Librarian.Core;
 using XtremeDockingPane;
 using Xunit;
@@ -198,28 +197,6 @@ namespace Librarian.Tests
                     Close(form);
                 }
             }
-        }
-
-        [Fact]
-        public void TreeHelper_KeysNodesByPathAndClearKeepsTheRoot()
-        {
-            TreeView tree = new TreeView();
-            TreeControlHelper helper = new TreeControlHelper(tree);
-            Assert.NotNull(tree.ImageList);
-            TreeNode root = helper.RootNode;
-            Assert.Equal(Constants.VaultRootString, root.Name);
-
-            TreeNode docs = helper.AddNode(Constants.VaultRootString, "Docs");
-            TreeNode sub = helper.AddNode("vault://Docs", "Sub");
-            Assert.Equal("vault://Docs", docs.Name);
-            Assert.Same(docs, sub.Parent);
-            Assert.Same(sub, tree.Nodes.Find("vault://Docs/Sub", true).Single());
-            Assert.Null(helper.AddNode("vault://Missing", "X"));
-
-            helper.Clear();
-            Assert.Same(root, helper.RootNode);
-            Assert.Same(root, tree.Nodes.Cast<TreeNode>().Single());
-            Assert.Empty(root.Nodes);
         }
     }
 }

@@ -314,6 +314,8 @@ namespace Librarian.Tests
                     ChooseState("Review");
                     Call(form.FilesPane, "fileMenu_ChangeState_Click");
                     ProgramFixture.WaitFor(() => repository.GetCurrentState(LabelPath + "?2").Name == "Review");
+                    VaultItem change = Ui.HistoryOf(LabelPath).Last();
+                    Assert.Equal(new[] { "State Changed", "Review" }, new[] { change.Action, change.State });
 
                     Func<ReportRow> firstRevision = () =>
                         history.Rows.FirstOrDefault(r => form.DataManager.GetVaultItem((string)r.Record.Tag).Revision == 1);
@@ -328,7 +330,8 @@ namespace Librarian.Tests
                     ChooseState("Review");
                     Call(form.HistoryPane, "historyMenu_Rollback_Click");
 
-                    VaultItem latest = Vault.Get(LabelPath, VaultItem.Property.Comment);
+                    VaultItem latest = Vault.Get(LabelPath, VaultItem.Property.FileData);
+                    Assert.Equal(new byte[] { 1 }, latest.FileData);
                     Assert.Equal(3, latest.Revision);
                     Assert.Equal("Review", latest.State);
                     Assert.Equal(string.Format(Properties.Resources.commentRollback, 1), latest.Comment);

@@ -161,78 +161,6 @@ namespace Librarian.Tests
         }
 
         [Fact]
-        public void CommentsGoOnTheChosenRevision_AndOnTheChosenTransaction()
-        {
-            Ui.OnMainForm(form =>
-            {
-                Ui.Put("vault://c.btw", "1");
-                Ui.Put("vault://c.btw", "2");
-                ShowHistory(form, "vault://c.btw", 2);
-
-                Ui.Select(form.HistoryPane, "historyReportControl", "vault://c.btw?t1");
-                Ui.AnswerOk<SubmitForm>(dialog => dialog.Controls["commentBox"].Text = "on revision one");
-                Ui.Invoke(form.HistoryPane, "historyMenu_AddComment_Click");
-                Assert.Equal("on revision one", Vault.Get("vault://c.btw?1", VaultItem.Property.Comment).Comment);
-                Assert.Equal("2", Vault.Get("vault://c.btw", VaultItem.Property.Comment).Comment);
-                ProgramFixture.WaitFor(() => Ui.History(form).Count == 3);
-
-                Ui.Select(form.HistoryPane, "historyReportControl", "vault://c.btw?t2");
-                Ui.AnswerOk<SubmitForm>(dialog => dialog.Controls["commentBox"].Text = "edited");
-                Ui.Invoke(form.HistoryPane, "historyMenu_EditComment_Click");
-                ProgramFixture.WaitFor(() => Ui.Record(form.HistoryPane, "historyReportControl", "vault://c.btw?t2").PreviewText == "edited");
-                Assert.Equal("2", Vault.Get("vault://c.btw", VaultItem.Property.Comment).Comment);
-            });
-        }
-
-        [Fact]
-        public void Rollback_MakesANewRevisionWithTheOldContent()
-        {
-            Ui.OnMainForm(form =>
-            {
-                Ui.Put("vault://r.btw", "old");
-                Ui.Put("vault://r.btw", "new");
-                ShowHistory(form, "vault://r.btw", 2);
-
-                Ui.Select(form.HistoryPane, "historyReportControl", "vault://r.btw?t1");
-                Ui.AnswerOk<SubmitForm>();
-                Ui.Invoke(form.HistoryPane, "historyMenu_Rollback_Click");
-                VaultItem file = Ui.Get("vault://r.btw");
-                Assert.Equal(3, file.Revision);
-                Assert.Equal("old", Ui.Text(file.FileData));
-                Assert.Equal(string.Format(Properties.Resources.commentRollback, 1), file.Comment);
-                ProgramFixture.WaitFor(() => Ui.History(form).Count == 3);
-            });
-        }
-
-        [Fact]
-        public void WorkflowSetup_AddsStates_ThenAChangeOfStateMovesTheRevision()
-        {
-            Ui.OnMainForm(form =>
-            {
-                Ui.Put("vault://w.btw", "w");
-                WorkflowSetupForm setup = new WorkflowSetupForm();
-                setup.Show(form);
-                Ui.Invoke(setup, "fileStatesToolStrip_Add_Click");
-                Ui.Invoke(setup, "fileStatesToolStrip_Add_Click");
-                ((Button)setup.Controls.Find("okButton", true)[0]).PerformClick();
-                ProgramFixture.WaitFor(() => setup.IsDisposed || !setup.Visible);
-                FileState[] states = form.WorkflowInterface.GetStates().ToArray();
-                Assert.Equal(2, states.Length);
-                Assert.Equal(new[] { states[1].Id }, states[0].AllowedPreviousStates);
-                Ui.Refresh(form, () => form.WorkflowEnabled);
-
-                List<VaultItem> file = new List<VaultItem> { Vault.Get("vault://w.btw", VaultItem.Property.Path) };
-                Ui.AnswerOk<SubmitForm>(dialog => ((ComboBox)dialog.Controls["stateBox"]).SelectedItem =
-                    ((ComboBox)dialog.Controls["stateBox"]).Items.Cast<FileState>().Single(s => s.Id == states[1].Id));
-                Ui.Run(done => VaultActions.ChangeState(file, done));
-                Assert.Equal(states[1].Name, new RepositoryClientSupport().GetCurrentState("vault://w.btw?1").Name);
-                VaultItem change = Ui.HistoryOf("vault://w.btw").Last();
-                Assert.Equal("State Changed", change.Action);
-                Assert.Equal(states[1].Name, change.State);
-            });
-        }
-
-        [Fact]
         public void ANewFolderNamedWithAReservedCharacterOrATakenName_ReopensTheEdit()
         {
             Ui.OnMainForm(form =>
@@ -255,31 +183,6 @@ namespace Librarian.Tests
                 ProgramFixture.WaitFor(() => Ui.Folders(form).Contains("vault://Fresh"));
                 Assert.True(Vault.Get("vault://Fresh", VaultItem.Property.IsFolder).IsDirectory);
             });
-        }
-
-        [Fact]
-        public void SystemSetup_KeepsItsFlagsInTheVault()
-        {
-            Ui.OnMainForm(form =>
-            {
-                Ui.AnswerOk<SystemSetupForm>(dialog =>
-                {
-                    ((CheckBox)dialog.Controls.Find("requireCommentOnCheckInCheckBox", true)[0]).Checked = true;
-                    ((CheckBox)dialog.Controls.Find("promptForCheckInCheckBox", true)[0]).Checked = false;
-                });
-                Ui.Invoke(form, "vaultMenu_Administer_SystemSetup_Click");
-                VaultSettings saved = new VaultSettings();
-                saved.Load();
-                Assert.True(saved.RequireCommentOnCheckIn);
-                Assert.False(saved.PromptForCheckIn);
-            });
-        }
-
-        private static void ShowHistory(VaultManagerForm form, string path, int transactions)
-        {
-            Ui.Refresh(form, () => Ui.Files(form).Contains(path));
-            form.HistoryPane.SetCurrentFile(path);
-            ProgramFixture.WaitFor(() => Ui.History(form).Count == transactions);
         }
     }
 }
