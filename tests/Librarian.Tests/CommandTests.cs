@@ -22,6 +22,7 @@ namespace Librarian.Tests
         protected const string Root = Constants.VaultRootString;
         private readonly TestVault _vault = new TestVault();
         protected readonly string Local = Path.Combine(Path.GetTempPath(), "CommandTests-" + Guid.NewGuid().ToString("N"));
+        private readonly string _path = Environment.GetEnvironmentVariable("PATH");
         protected VaultManagerForm Form;
 
         protected CommandTestBase()
@@ -41,6 +42,7 @@ namespace Librarian.Tests
             DragTracker.Object = null;
             DragTracker.Source = DragTracker.SourceType.None;
             SecurityManager.DeniedForTests.Clear();
+            Environment.SetEnvironmentVariable("PATH", _path);
             _vault.Dispose();
             System.IO.Directory.Delete(Local, true);
         }
@@ -66,6 +68,19 @@ namespace Librarian.Tests
             System.IO.Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, content);
             return file;
+        }
+
+        /// <summary>
+        /// Makes a script of the test's own the desktop's opener, first on PATH, so that no program
+        /// starts; it writes the file it is handed into the file returned.
+        /// </summary>
+        protected string UseTestOpener()
+        {
+            string opened = Path.Combine(Local, "opened");
+            string script = LocalFile("xdg-open", "#!/bin/sh\necho \"$1\" > '" + opened + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", Local + Path.PathSeparator + _path);
+            return opened;
         }
 
         /// <summary>

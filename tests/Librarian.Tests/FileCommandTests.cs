@@ -175,11 +175,13 @@ namespace Librarian.Tests
             Put(Root + "open-me.txt", "alpha");
             Open();
             SelectFiles(Root, "open-me.txt");
+            string opened = UseTestOpener();
 
             Menu("fileMenu_Open_Click");
 
             string temporary = System.IO.Directory.GetFiles(Path.Combine(Path.GetTempPath(), "VaultManager"), "open-me.txt", SearchOption.AllDirectories).Single();
             Assert.Equal("alpha", File.ReadAllText(temporary));
+            WaitFor(() => File.Exists(opened) && File.ReadAllText(opened).Trim() == temporary);
             Form.Close();
             Assert.False(File.Exists(temporary));
         }
@@ -208,6 +210,7 @@ namespace Librarian.Tests
             Open();
             SelectHistory("open-revision.txt", 1, "Added");
             ChooseFile(Local, "h1.txt");
+            UseTestOpener();
 
             Call(Form.HistoryPane, "historyMenu_GetRevision_Click", null, EventArgs.Empty);
             Call(Form.HistoryPane, "historyMenu_Open_Click", null, EventArgs.Empty);
