@@ -14,8 +14,8 @@ using static Librarian.Tests.ProgramFixture;
 namespace Librarian.Tests
 {
     /// <summary>
-    /// A test of the file and folder commands: its own vault, a local folder for files on disk, and
-    /// the main window opened past the licence check once the vault holds what the test puts.
+    /// A test of the commands and their dialogs: its own vault, a local folder for files on disk,
+    /// and the main window opened past the licence check once the vault holds what the test puts.
     /// </summary>
     public abstract class CommandTestBase : IDisposable
     {
@@ -34,6 +34,7 @@ namespace Librarian.Tests
         {
             if (Form != null)
             {
+                Form.DataManager.Stop();
                 Form.Close();
                 Form.Dispose();
             }
@@ -105,10 +106,41 @@ namespace Librarian.Tests
         protected void SelectFiles(string folder, params string[] names)
         {
             Assert.True(Form.DirectoryPane.SelectDirectory(folder));
-            AxReportControl list = Field<AxReportControl>(Form.FilesPane, "fileReportControl");
+            AxReportControl list = Ui.Field<AxReportControl>(Form.FilesPane, "fileReportControl");
             WaitFor(() => names.All(n => list.Rows.Any(r => (string)r.Record.Tag == VaultPath(folder, n))));
             foreach (XtremeReportControl.ReportRow row in list.Rows)
                 row.Selected = names.Any(n => (string)row.Record.Tag == VaultPath(folder, n));
+        }
+
+        protected TreeView Tree
+        {
+            get { return Ui.Field<TreeView>(Form.DirectoryPane, "directoryTreeView"); }
+        }
+
+        /// <summary>
+        /// The folder's node, once the tree shows it.
+        /// </summary>
+        protected TreeNode Node(string path)
+        {
+            WaitFor(() => Tree.Nodes.Find(path, true).Length > 0);
+            return Tree.Nodes.Find(path, true)[0];
+        }
+
+        protected TreeNode SelectNode(string path)
+        {
+            return Tree.SelectedNode = Node(path);
+        }
+
+        /// <summary>
+        /// Drags over the folder's node and drops there, with the keys and effect given.
+        /// </summary>
+        protected void DragOnto(string folder, IDataObject data, int keyState, DragDropEffects effect)
+        {
+            TreeNode node = Node(folder);
+            node.EnsureVisible();
+            System.Drawing.Point point = Tree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 5, node.Bounds.Y + 5));
+            Call(Form.DirectoryPane, "directoryTreeView_DragOver", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, DragDropEffects.None));
+            Call(Form.DirectoryPane, "directoryTreeView_DragDrop", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, effect));
         }
 
         protected static string VaultPath(string folder, string name)
@@ -122,11 +154,6 @@ namespace Librarian.Tests
         protected static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-        }
-
-        protected static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         /// <summary>
@@ -200,33 +227,9 @@ namespace Librarian.Tests
     /// </summary>
     public class CommandTests : CommandTestBase
     {
-        private TreeView Tree
-        {
-            get { return Field<TreeView>(Form.DirectoryPane, "directoryTreeView"); }
-        }
-
-        private TreeNode SelectNode(string path)
-        {
-            WaitFor(() => Tree.Nodes.Find(path, true).Length > 0);
-            Tree.SelectedNode = Tree.Nodes.Find(path, true)[0];
-            return Tree.SelectedNode;
-        }
-
-        /// <summary>
-        /// Drags over the folder's node and drops there, with the keys and effect given.
-        /// </summary>
-        private void DragOnto(string folder, IDataObject data, int keyState, DragDropEffects effect)
-        {
-            TreeNode node = Tree.Nodes.Find(folder, true)[0];
-            node.EnsureVisible();
-            System.Drawing.Point point = Tree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 5, node.Bounds.Y + 5));
-            Call(Form.DirectoryPane, "directoryTreeView_DragOver", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, DragDropEffects.None));
-            Call(Form.DirectoryPane, "directoryTreeView_DragDrop", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, effect));
-        }
-
         private bool IsDimmed(string file)
         {
-            AxReportControl list = Field<AxReportControl>(Form.FilesPane, "fileReportControl");
+            AxReportControl list = Ui.Field<AxReportControl>(Form.FilesPane, "fileReportControl");
             return (list.Rows.First(r => (string)r.Record.Tag == file).Record[0].Icon & (1 << 16)) != 0;
         }
 
@@ -323,7 +326,7 @@ namespace Librarian.Tests
             Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
             DragOnto(Root + "A", data, 1, DragDropEffects.Move);
             WaitFor(() => Vault.Exists(Root + "A/a.txt"));
-            AxReportControl list = Field<AxReportControl>(Form.FilesPane, "fileReportControl");
+            AxReportControl list = Ui.Field<AxReportControl>(Form.FilesPane, "fileReportControl");
             WaitFor(() => !list.Rows.Any(r => (string)r.Record.Tag == Root + "a.txt"));
 
             SelectFiles(Root, "b.txt");
@@ -334,7 +337,7 @@ namespace Librarian.Tests
             SelectFiles(Root, "b.txt");
             Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
             DragOnto(Root + "A/B", data, 2, DragDropEffects.All);
-            ContextMenuStrip menu = Field<ContextMenuStrip>(Form.DirectoryPane, "dragAndDropMenu");
+            ContextMenuStrip menu = Ui.Field<ContextMenuStrip>(Form.DirectoryPane, "dragAndDropMenu");
             Assert.True(menu.Visible);
             menu.Items["dragAndDropMenu_CopyHere"].PerformClick();
             WaitFor(() => Vault.Exists(Root + "A/B/b.txt"));

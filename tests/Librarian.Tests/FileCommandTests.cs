@@ -192,7 +192,7 @@ namespace Librarian.Tests
         private void SelectHistory(string file, int revision, string action)
         {
             SelectFiles(Root, file);
-            AxReportControl list = Field<AxReportControl>(Form.HistoryPane, "historyReportControl");
+            AxReportControl list = Ui.Field<AxReportControl>(Form.HistoryPane, "historyReportControl");
             Func<XtremeReportControl.ReportRow> row = () => list.Rows.FirstOrDefault(r =>
             {
                 VaultItem item = Form.DataManager.GetVaultItem((string)r.Record.Tag);
@@ -245,9 +245,9 @@ namespace Librarian.Tests
             Put(Root + "h.txt", "two");
             Open();
             SelectHistory("h.txt", 1, "Added");
-            AxReportControl list = Field<AxReportControl>(Form.HistoryPane, "historyReportControl");
-            ContextMenuStrip menu = Field<ContextMenuStrip>(Form.HistoryPane, "historyMenu");
-            Action rightClick = () => Call(Field<object>(Form.HistoryPane, "_reportHelper"), "control_ContextMenuRequested", list,
+            AxReportControl list = Ui.Field<AxReportControl>(Form.HistoryPane, "historyReportControl");
+            ContextMenuStrip menu = Ui.Field<ContextMenuStrip>(Form.HistoryPane, "historyMenu");
+            Action rightClick = () => Call(Ui.Field<object>(Form.HistoryPane, "_reportHelper"), "control_ContextMenuRequested", list,
                 new _DReportControlEvents_ContextMenuEvent { x = 10, y = 10 });
 
             rightClick();

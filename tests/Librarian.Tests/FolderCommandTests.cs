@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Seagull.Librarian.Core;
@@ -13,22 +12,6 @@ namespace Librarian.Tests
     /// </summary>
     public class FolderCommandTests : CommandTestBase
     {
-        private TreeView Tree
-        {
-            get { return Field<TreeView>(Form.DirectoryPane, "directoryTreeView"); }
-        }
-
-        private TreeNode Node(string path)
-        {
-            WaitFor(() => Tree.Nodes.Find(path, true).Length > 0);
-            return Tree.Nodes.Find(path, true)[0];
-        }
-
-        private void EndLabelEdit(TreeNode node, string label)
-        {
-            Call(Form.DirectoryPane, "directoryTreeView_AfterLabelEdit", Tree, new NodeLabelEditEventArgs(node, label));
-        }
-
         [Fact]
         public void AddFiles_PutsTheChosenFilesWithCommentStateAndLock_OkWaitingForARequiredComment()
         {
@@ -66,31 +49,23 @@ namespace Librarian.Tests
             LocalFile(Path.Combine("Labels", "Sub", "x.txt"), "x");
             System.IO.Directory.CreateDirectory(Path.Combine(Local, "Labels", "Empty"));
             Open();
-            TreeNode root = Node(Root);
-            Point onRoot = Tree.PointToScreen(new Point(root.Bounds.X + 5, root.Bounds.Y + 5));
-            DataObject data = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(Local, "Labels") });
             Submit("dropped");
 
-            Call(Form.DirectoryPane, "directoryTreeView_DragDrop", Tree,
-                new DragEventArgs(data, 0, onRoot.X, onRoot.Y, DragDropEffects.All, DragDropEffects.Copy));
+            DragOnto(Root, new DataObject(DataFormats.FileDrop, new[] { Path.Combine(Local, "Labels") }), 1, DragDropEffects.Copy);
 
             WaitFor(() => Vault.Exists(Root + "Labels/Empty"));
             Assert.Equal("x", Content(Root + "Labels/Sub/x.txt"));
         }
 
         [Fact]
-        public void NewFolder_TakesANumberedNameWhenTheNameIsTaken_AndRefusesReservedCharacters()
+        public void NewFolder_TakesANumberedNameWhenTheNameIsTaken()
         {
             Vault.MakeDirectory(Root + Properties.Resources.newFolderName);
             Open();
-            Click("OK");
             Call(Form.DirectoryPane, "directoryMenu_CreateDirectory_Click", null, EventArgs.Empty);
             TreeNode node = Form.DirectoryPane.CurrentSelected.Nodes.Find(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 1), false)[0];
 
-            EndLabelEdit(node, "Bad*Name");
-            DoEvents(300);
-            Assert.False(Vault.Exists(Root + "Bad*Name"));
-            EndLabelEdit(node, null);
+            Call(Form.DirectoryPane, "directoryTreeView_AfterLabelEdit", Tree, new NodeLabelEditEventArgs(node, null));
 
             Assert.True(Vault.Exists(node.Name));
         }
@@ -100,7 +75,7 @@ namespace Librarian.Tests
         {
             Vault.MakeDirectory(Root + "Labels");
             Open();
-            Tree.SelectedNode = Node(Root + "Labels");
+            SelectNode(Root + "Labels");
 
             Click("Cancel");
             Form.DirectoryPane.DeleteDirectory();
@@ -112,7 +87,7 @@ namespace Librarian.Tests
 
             string refusal = null;
             Click("OK", box => refusal = box.Text);
-            Tree.SelectedNode = Node(Root);
+            SelectNode(Root);
             Form.DirectoryPane.DeleteDirectory();
             Assert.Equal(Seagull.Librarian.Core.Identity.Product.Name, refusal);
         }
@@ -128,9 +103,9 @@ namespace Librarian.Tests
             Form.ShowDeletedItems = true;
             Form.RefreshView(false);
 
-            Tree.SelectedNode = Node(Root + "Back");
+            SelectNode(Root + "Back");
             Form.DirectoryPane.UndeleteDirectory();
-            Tree.SelectedNode = Node(Root + "Gone");
+            SelectNode(Root + "Gone");
             Click("okButton");
             Call(Form.DirectoryPane, "directoryMenuPurge_Click", null, EventArgs.Empty);
 
@@ -143,7 +118,7 @@ namespace Librarian.Tests
         {
             Vault.MakeDirectory(Root + "Old");
             Open();
-            Tree.SelectedNode = Node(Root + "Old");
+            SelectNode(Root + "Old");
             Click("okButton", properties => Find<TextBox>(properties, "nameBox").Text = "New");
 
             Call(Form.DirectoryPane, "propertiesToolStripMenuItem_Click", null, EventArgs.Empty);

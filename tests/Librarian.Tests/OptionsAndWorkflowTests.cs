@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -16,10 +15,9 @@ namespace Librarian.Tests
     /// General Options, System Setup, Workflow Setup, Change State and Rollback, each on a vault of
     /// its own with the main window open behind the licence check and the dialogs answered.
     /// </summary>
-    public class OptionsAndWorkflowTests
+    public class OptionsAndWorkflowTests : CommandTestBase
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-        private static readonly string LabelPath = Constants.VaultRootString + "label.btw";
+        private const string LabelPath = Root + "label.btw";
 
         [Fact]
         public void GeneralOptions_AreFollowedAtOnce_AndLoadedAtTheNextStart()
@@ -31,30 +29,20 @@ namespace Librarian.Tests
             settings.DataPollingEnabled = true;
             try
             {
-                using (new TestVault())
+                Open();
+                ProgramFixture.Answer<ViewSettingsForm>(dialog =>
                 {
-                    VaultManagerForm form = ProgramFixture.OpenMainForm();
-                    try
-                    {
-                        ProgramFixture.Answer<ViewSettingsForm>(dialog =>
-                        {
-                            Find<CheckBox>(dialog, "dataPollingCheckBox").Checked = false;
-                            Find<NumericUpDown>(dialog, "intervalNumericUpDown").Value = 120;
-                            Find<ComboBox>(dialog, "userNameComboBox").SelectedIndex = 3;
-                            Find<Button>(dialog, "okButton").PerformClick();
-                        });
-                        Call(form, "generalOptionsToolStripMenuItem_Click");
+                    Find<CheckBox>(dialog, "dataPollingCheckBox").Checked = false;
+                    Find<NumericUpDown>(dialog, "intervalNumericUpDown").Value = 120;
+                    Find<ComboBox>(dialog, "userNameComboBox").SelectedIndex = 3;
+                    Find<Button>(dialog, "okButton").PerformClick();
+                });
+                Ui.Invoke(Form, "generalOptionsToolStripMenuItem_Click");
 
-                        Assert.Equal(120000, form.DataManager.RefreshInterval);
-                        // What the refresh OK starts, and the user-name columns, read.
-                        Assert.False(settings.DataPollingEnabled);
-                        Assert.Equal(GeneralSettings.DisplayStyle.UserPrincipalName, settings.UserNameStyle);
-                    }
-                    finally
-                    {
-                        Close(form);
-                    }
-                }
+                Assert.Equal(120000, Form.DataManager.RefreshInterval);
+                // What the refresh OK starts, and the user-name columns, read.
+                Assert.False(settings.DataPollingEnabled);
+                Assert.Equal(GeneralSettings.DisplayStyle.UserPrincipalName, settings.UserNameStyle);
 
                 GeneralSettings next = new GeneralSettings();
                 next.Load();
@@ -74,42 +62,32 @@ namespace Librarian.Tests
         [Fact]
         public void SystemSetup_StoresItsFlagsInTheVault_AndShowsThemAtTheNextOpening()
         {
-            using (new TestVault())
+            Open();
+            foreach (bool flag in new[] { true, false })
             {
-                VaultManagerForm form = ProgramFixture.OpenMainForm();
-                try
+                ProgramFixture.Answer<SystemSetupForm>(dialog =>
                 {
-                    foreach (bool flag in new[] { true, false })
-                    {
-                        ProgramFixture.Answer<SystemSetupForm>(dialog =>
-                        {
-                            Find<CheckBox>(dialog, "confirmOnCheckOutCheckBox").Checked = flag;
-                            Find<CheckBox>(dialog, "requireCommentOnCheckInCheckBox").Checked = !flag;
-                            Find<CheckBox>(dialog, "promptForCheckInCheckBox").Checked = flag;
-                            Find<Button>(dialog, "okButton").PerformClick();
-                        });
-                        Call(form, "vaultMenu_Administer_SystemSetup_Click");
+                    Find<CheckBox>(dialog, "confirmOnCheckOutCheckBox").Checked = flag;
+                    Find<CheckBox>(dialog, "requireCommentOnCheckInCheckBox").Checked = !flag;
+                    Find<CheckBox>(dialog, "promptForCheckInCheckBox").Checked = flag;
+                    Find<Button>(dialog, "okButton").PerformClick();
+                });
+                Ui.Invoke(Form, "vaultMenu_Administer_SystemSetup_Click");
 
-                        VaultSettings stored = new VaultSettings();
-                        stored.Load();
-                        Assert.Equal(new[] { flag, !flag, flag },
-                            new[] { stored.ConfirmOnCheckOut, stored.RequireCommentOnCheckIn, stored.PromptForCheckIn });
-                    }
-
-                    bool[] shown = null;
-                    ProgramFixture.Answer<SystemSetupForm>(dialog =>
-                    {
-                        shown = new[] { dialog.ConfirmOnCheckOut, dialog.RequireCommentOnCheckIn, dialog.PromptForCheckIn };
-                        Find<Button>(dialog, "cancelButton").PerformClick();
-                    });
-                    Call(form, "vaultMenu_Administer_SystemSetup_Click");
-                    Assert.Equal(new[] { false, true, false }, shown);
-                }
-                finally
-                {
-                    Close(form);
-                }
+                VaultSettings stored = new VaultSettings();
+                stored.Load();
+                Assert.Equal(new[] { flag, !flag, flag },
+                    new[] { stored.ConfirmOnCheckOut, stored.RequireCommentOnCheckIn, stored.PromptForCheckIn });
             }
+
+            bool[] shown = null;
+            ProgramFixture.Answer<SystemSetupForm>(dialog =>
+            {
+                shown = new[] { dialog.ConfirmOnCheckOut, dialog.RequireCommentOnCheckIn, dialog.PromptForCheckIn };
+                Find<Button>(dialog, "cancelButton").PerformClick();
+            });
+            Ui.Invoke(Form, "vaultMenu_Administer_SystemSetup_Click");
+            Assert.Equal(new[] { false, true, false }, shown);
         }
 
         /// <summary>
@@ -119,78 +97,49 @@ namespace Librarian.Tests
         [Fact]
         public void WorkflowBuiltInWorkflowSetup_ReachesTheVault_AndExportsAndImportsBackEqual()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "WorkflowTest-" + Guid.NewGuid().ToString("N"));
-            System.IO.Directory.CreateDirectory(folder);
-            try
+            Open();
+            ProgramFixture.Answer<CustomMessageForm>(message => Find<Button>(message, "okButton").PerformClick());
+            ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
             {
-                using (new TestVault())
+                AddState(dialog, "Draft");
+                Find<CheckBox>(dialog, "defaultOnAddAndCheckInCheckBox").Checked = true;
+                Find<CheckBox>(dialog, "publishedCheckBox").Checked = false;
+                AddState(dialog, "Released");
+                Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
+                AddState(dialog, "Review");
+                Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
+                Find<CheckBox>(dialog, "publishedCheckBox").Checked = false;
+                Ui.Field<ToolStripButton>(dialog, "fileStatesToolStrip_MoveUp").PerformClick();
+                // Released follows Review only, and Draft no longer follows Review.
+                SelectState(dialog, "Released");
+                CheckItem(dialog, "allowablePreviousStatesListView", "Draft", false);
+                SelectState(dialog, "Review");
+                CheckItem(dialog, "allowableSubsequentStatesListView", "Draft", false);
+
+                ChooseFile(Local, "workflow");
+                Find<Button>(dialog, "exportButton").PerformClick();
+                Find<Button>(dialog, "okButton").PerformClick();
+            });
+            Ui.Invoke(Form.FilesPane, "fileMenu_ChangeState_Click");
+
+            string[] built = Describe(Form.WorkflowInterface.GetStates());
+            Assert.Equal(new[]
+            {
+                "Draft unpublished add default after Released",
+                "Review unpublished after Draft,Released",
+                "Released published after Review",
+            }, built);
+
+            using (new TestVault())
+            {
+                ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
                 {
-                    VaultManagerForm form = ProgramFixture.OpenMainForm();
-                    try
-                    {
-                        ProgramFixture.Answer<CustomMessageForm>(message => Find<Button>(message, "okButton").PerformClick());
-                        ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
-                        {
-                            AddState(dialog, "Draft");
-                            Find<CheckBox>(dialog, "defaultOnAddAndCheckInCheckBox").Checked = true;
-                            Find<CheckBox>(dialog, "publishedCheckBox").Checked = false;
-                            AddState(dialog, "Released");
-                            Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
-                            AddState(dialog, "Review");
-                            Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
-                            Find<CheckBox>(dialog, "publishedCheckBox").Checked = false;
-                            Field<ToolStripButton>(dialog, "fileStatesToolStrip_MoveUp").PerformClick();
-                            // Released follows Review only, and Draft no longer follows Review.
-                            SelectState(dialog, "Released");
-                            CheckItem(dialog, "allowablePreviousStatesListView", "Draft", false);
-                            SelectState(dialog, "Review");
-                            CheckItem(dialog, "allowableSubsequentStatesListView", "Draft", false);
-
-                            AnswerForm("FileDialogForm", save =>
-                            {
-                                Find<TextBox>(save, "folderBox").Text = folder;
-                                Find<TextBox>(save, "nameBox").Text = "workflow";
-                                Find<Button>(save, "okButton").PerformClick();
-                            });
-                            Find<Button>(dialog, "exportButton").PerformClick();
-                            Find<Button>(dialog, "okButton").PerformClick();
-                        });
-                        Call(form.FilesPane, "fileMenu_ChangeState_Click");
-
-                        string[] built = Describe(form.WorkflowInterface.GetStates());
-                        Assert.Equal(new[]
-                        {
-                            "Draft unpublished add default after Released",
-                            "Review unpublished after Draft,Released",
-                            "Released published after Review",
-                        }, built);
-
-                        using (new TestVault())
-                        {
-                            ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
-                            {
-                                AnswerForm("FileDialogForm", open =>
-                                {
-                                    Find<TextBox>(open, "folderBox").Text = folder;
-                                    Find<TextBox>(open, "nameBox").Text = "workflow.xml";
-                                    Find<Button>(open, "okButton").PerformClick();
-                                });
-                                Find<Button>(dialog, "importButton").PerformClick();
-                                Find<Button>(dialog, "okButton").PerformClick();
-                            });
-                            form.ShowWorkflowSetup();
-                            Assert.Equal(built, Describe(form.WorkflowInterface.GetStates()));
-                        }
-                    }
-                    finally
-                    {
-                        Close(form);
-                    }
-                }
-            }
-            finally
-            {
-                System.IO.Directory.Delete(folder, true);
+                    ChooseFile(Local, "workflow.xml");
+                    Find<Button>(dialog, "importButton").PerformClick();
+                    Find<Button>(dialog, "okButton").PerformClick();
+                });
+                Form.ShowWorkflowSetup();
+                Assert.Equal(built, Describe(Form.WorkflowInterface.GetStates()));
             }
         }
 
@@ -201,153 +150,123 @@ namespace Librarian.Tests
         [Fact]
         public void WorkflowSetupOk_RefusesWhatNoFileCanEnter_AndOffersToGoBackForAnUnreachableState()
         {
-            using (new TestVault())
+            Open();
+            List<string> unreachable = new List<string>();
+            string refusal = null;
+            bool openAfterRefusals = false;
+            ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
             {
-                VaultManagerForm form = ProgramFixture.OpenMainForm();
-                try
+                AddState(dialog, "Draft");
+                AddState(dialog, "Review");
+                Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
+                CheckItem(dialog, "allowablePreviousStatesListView", "Draft", false);
+
+                ProgramFixture.Answer<UnusedStatesForm>(unused =>
                 {
-                    List<string> unreachable = new List<string>();
-                    string refusal = null;
-                    bool openAfterRefusals = false;
-                    ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
-                    {
-                        AddState(dialog, "Draft");
-                        AddState(dialog, "Review");
-                        Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
-                        CheckItem(dialog, "allowablePreviousStatesListView", "Draft", false);
+                    unreachable.AddRange(Find<ListBox>(unused, "statesListBox").Items.Cast<string>());
+                    Find<Button>(unused, "okButton").PerformClick();
+                });
+                Find<Button>(dialog, "okButton").PerformClick();
 
-                        ProgramFixture.Answer<UnusedStatesForm>(unused =>
-                        {
-                            unreachable.AddRange(Find<ListBox>(unused, "statesListBox").Items.Cast<string>());
-                            Find<Button>(unused, "okButton").PerformClick();
-                        });
-                        Find<Button>(dialog, "okButton").PerformClick();
-
-                        SelectState(dialog, "Draft");
-                        Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
-                        AnswerForm("MessageBoxForm", message =>
-                        {
-                            refusal = message.Text;
-                            message.DialogResult = DialogResult.OK;
-                        });
-                        Find<Button>(dialog, "okButton").PerformClick();
-                        openAfterRefusals = dialog.Visible && form.WorkflowInterface.GetStates().Count == 0;
-
-                        Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = true;
-                        ProgramFixture.Answer<UnusedStatesForm>(unused => Find<Button>(unused, "saveButton").PerformClick());
-                        Find<Button>(dialog, "okButton").PerformClick();
-                    });
-                    form.ShowWorkflowSetup();
-
-                    Assert.Equal(new[] { "Review" }, unreachable);
-                    Assert.Equal(Properties.Resources.workflowTitle, refusal);
-                    Assert.True(openAfterRefusals);
-                    Assert.Equal(new[] { "Draft published add after Review", "Review published" },
-                        Describe(form.WorkflowInterface.GetStates()));
-                }
-                finally
+                SelectState(dialog, "Draft");
+                Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = false;
+                Respond(message =>
                 {
-                    Close(form);
-                }
-            }
+                    refusal = message.Text;
+                    message.DialogResult = DialogResult.OK;
+                });
+                Find<Button>(dialog, "okButton").PerformClick();
+                openAfterRefusals = dialog.Visible && Form.WorkflowInterface.GetStates().Count == 0;
+
+                Find<CheckBox>(dialog, "allowOnAddOrCheckInCheckBox").Checked = true;
+                ProgramFixture.Answer<UnusedStatesForm>(unused => Find<Button>(unused, "saveButton").PerformClick());
+                Find<Button>(dialog, "okButton").PerformClick();
+            });
+            Form.ShowWorkflowSetup();
+
+            Assert.Equal(new[] { "Review" }, unreachable);
+            Assert.Equal(Properties.Resources.workflowTitle, refusal);
+            Assert.True(openAfterRefusals);
+            Assert.Equal(new[] { "Draft published add after Review", "Review published" },
+                Describe(Form.WorkflowInterface.GetStates()));
         }
 
         [Fact]
         public void DeletingAStateFilesAreIn_MovesThemToTheStateChosen_AndEditsReachTheVault()
         {
-            using (new TestVault())
+            AddReviewWorkflow();
+            Vault.Put(LabelPath, new VaultItem { FileData = new byte[] { 1 }, State = "Draft" });
+            Open();
+            List<string> offered = null;
+            ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
             {
-                AddWorkflow();
-                Vault.Put(LabelPath, new VaultItem { FileData = new byte[] { 1 }, State = "Draft" });
-                VaultManagerForm form = ProgramFixture.OpenMainForm();
-                try
+                SelectState(dialog, "Draft");
+                Ui.Field<ToolStripButton>(dialog, "fileStatesToolStrip_Delete").PerformClick();
+                // Edits of states the vault keeps go with the change.
+                SelectState(dialog, "Released");
+                Find<CheckBox>(dialog, "publishedCheckBox").Checked = false;
+                CheckItem(dialog, "allowableSubsequentStatesListView", "Review", true);
+                ProgramFixture.Answer<FileStateMappingForm>(mapping =>
                 {
-                    List<string> offered = null;
-                    ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
-                    {
-                        SelectState(dialog, "Draft");
-                        Field<ToolStripButton>(dialog, "fileStatesToolStrip_Delete").PerformClick();
-                        // Edits of states the vault keeps go with the change.
-                        SelectState(dialog, "Released");
-                        Find<CheckBox>(dialog, "publishedCheckBox").Checked = false;
-                        CheckItem(dialog, "allowableSubsequentStatesListView", "Review", true);
-                        ProgramFixture.Answer<FileStateMappingForm>(mapping =>
-                        {
-                            ComboBox choice = mapping.Controls.Find("mappingPanel", true)[0].Controls.OfType<ComboBox>().Single();
-                            offered = choice.Items.Cast<string>().ToList();
-                            choice.SelectedItem = "Released";
-                            Find<Button>(mapping, "okButton").PerformClick();
-                        });
-                        Find<Button>(dialog, "okButton").PerformClick();
-                    });
-                    form.ShowWorkflowSetup();
+                    ComboBox choice = mapping.Controls.Find("mappingPanel", true)[0].Controls.OfType<ComboBox>().Single();
+                    offered = choice.Items.Cast<string>().ToList();
+                    choice.SelectedItem = "Released";
+                    Find<Button>(mapping, "okButton").PerformClick();
+                });
+                Find<Button>(dialog, "okButton").PerformClick();
+            });
+            Form.ShowWorkflowSetup();
 
-                    Assert.Equal(new[] { "Review", "Released" }, offered);
-                    Assert.Equal(new[] { "Review published add after Released", "Released unpublished after Review" },
-                        Describe(form.WorkflowInterface.GetStates()));
-                    Assert.Equal("Released", new RepositoryClientSupport().GetCurrentState(LabelPath).Name);
-                }
-                finally
-                {
-                    Close(form);
-                }
-            }
+            Assert.Equal(new[] { "Review", "Released" }, offered);
+            Assert.Equal(new[] { "Review published add after Released", "Released unpublished after Review" },
+                Describe(Form.WorkflowInterface.GetStates()));
+            Assert.Equal("Released", new RepositoryClientSupport().GetCurrentState(LabelPath).Name);
         }
 
         [Fact]
         public void ChangeStateFromBothPanes_AndRollback_LeaveTheRevisionInTheStateChosen()
         {
-            using (new TestVault())
-            {
-                AddWorkflow();
-                Vault.Put(LabelPath, new VaultItem { FileData = new byte[] { 1 }, State = "Draft" });
-                Vault.Put(LabelPath, new VaultItem { FileData = new byte[] { 2 }, State = "Draft" });
-                VaultManagerForm form = ProgramFixture.OpenMainForm();
-                try
-                {
-                    RepositoryClientSupport repository = new RepositoryClientSupport();
-                    AxReportControl files = Field<AxReportControl>(form.FilesPane, "fileReportControl");
-                    AxReportControl history = Field<AxReportControl>(form.HistoryPane, "historyReportControl");
-                    ProgramFixture.WaitFor(() => files.Rows.Any(r => (string)r.Record.Tag == LabelPath));
-                    files.FocusedRow = files.Rows.First(r => (string)r.Record.Tag == LabelPath);
+            AddReviewWorkflow();
+            Vault.Put(LabelPath, new VaultItem { FileData = new byte[] { 1 }, State = "Draft" });
+            Vault.Put(LabelPath, new VaultItem { FileData = new byte[] { 2 }, State = "Draft" });
+            Open();
+            RepositoryClientSupport repository = new RepositoryClientSupport();
+            AxReportControl files = Ui.Field<AxReportControl>(Form.FilesPane, "fileReportControl");
+            AxReportControl history = Ui.Field<AxReportControl>(Form.HistoryPane, "historyReportControl");
+            ProgramFixture.WaitFor(() => files.Rows.Any(r => (string)r.Record.Tag == LabelPath));
+            files.FocusedRow = files.Rows.First(r => (string)r.Record.Tag == LabelPath);
 
-                    ChooseState("Review");
-                    Call(form.FilesPane, "fileMenu_ChangeState_Click");
-                    ProgramFixture.WaitFor(() => repository.GetCurrentState(LabelPath + "?2").Name == "Review");
-                    VaultItem change = Ui.HistoryOf(LabelPath).Last();
-                    Assert.Equal(new[] { "State Changed", "Review" }, new[] { change.Action, change.State });
+            ChooseState("Review");
+            Ui.Invoke(Form.FilesPane, "fileMenu_ChangeState_Click");
+            ProgramFixture.WaitFor(() => repository.GetCurrentState(LabelPath + "?2").Name == "Review");
+            VaultItem change = Ui.HistoryOf(LabelPath).Last();
+            Assert.Equal(new[] { "State Changed", "Review" }, new[] { change.Action, change.State });
 
-                    Func<ReportRow> firstRevision = () =>
-                        history.Rows.FirstOrDefault(r => form.DataManager.GetVaultItem((string)r.Record.Tag).Revision == 1);
-                    ProgramFixture.WaitFor(() => firstRevision() != null);
-                    history.FocusedRow = firstRevision();
-                    ChooseState("Review");
-                    Call(form.HistoryPane, "historyMenu_ChangeState_Click");
-                    ProgramFixture.WaitFor(() => repository.GetCurrentState(LabelPath + "?1").Name == "Review");
+            Func<ReportRow> firstRevision = () =>
+                history.Rows.FirstOrDefault(r => Form.DataManager.GetVaultItem((string)r.Record.Tag).Revision == 1);
+            ProgramFixture.WaitFor(() => firstRevision() != null);
+            history.FocusedRow = firstRevision();
+            ChooseState("Review");
+            Ui.Invoke(Form.HistoryPane, "historyMenu_ChangeState_Click");
+            ProgramFixture.WaitFor(() => repository.GetCurrentState(LabelPath + "?1").Name == "Review");
 
-                    ProgramFixture.WaitFor(() => firstRevision() != null);
-                    history.FocusedRow = firstRevision();
-                    ChooseState("Review");
-                    Call(form.HistoryPane, "historyMenu_Rollback_Click");
+            ProgramFixture.WaitFor(() => firstRevision() != null);
+            history.FocusedRow = firstRevision();
+            ChooseState("Review");
+            Ui.Invoke(Form.HistoryPane, "historyMenu_Rollback_Click");
 
-                    VaultItem latest = Vault.Get(LabelPath, VaultItem.Property.FileData);
-                    Assert.Equal(new byte[] { 1 }, latest.FileData);
-                    Assert.Equal(3, latest.Revision);
-                    Assert.Equal("Review", latest.State);
-                    Assert.Equal(string.Format(Properties.Resources.commentRollback, 1), latest.Comment);
-                }
-                finally
-                {
-                    Close(form);
-                }
-            }
+            VaultItem latest = Vault.Get(LabelPath, VaultItem.Property.FileData);
+            Assert.Equal(new byte[] { 1 }, latest.FileData);
+            Assert.Equal(3, latest.Revision);
+            Assert.Equal("Review", latest.State);
+            Assert.Equal(string.Format(Properties.Resources.commentRollback, 1), latest.Comment);
         }
 
         /// <summary>
         /// Draft (the default on add) leads to Review and Review to Released; files may be added
         /// or checked in in Draft or Review.
         /// </summary>
-        private static void AddWorkflow()
+        private static void AddReviewWorkflow()
         {
             new Workflow().UpdateWorkflow(new WorkflowChange
             {
@@ -391,12 +310,12 @@ namespace Librarian.Tests
         /// </summary>
         private static void AddState(WorkflowSetupForm dialog, string name)
         {
-            Field<ToolStripButton>(dialog, "fileStatesToolStrip_Add").PerformClick();
+            Ui.Field<ToolStripButton>(dialog, "fileStatesToolStrip_Add").PerformClick();
             // Mono's list view edits a label in a text box of its own.
-            Control items = Field<Control>(Find<ListView>(dialog, "fileStatesListView"), "item_control");
-            TextBox edit = Field<TextBox>(items, "edit_text_box");
+            Control items = Ui.Field<Control>(Find<ListView>(dialog, "fileStatesListView"), "item_control");
+            TextBox edit = Ui.Field<TextBox>(items, "edit_text_box");
             edit.Text = name;
-            typeof(Control).GetMethod("OnKeyDown", Private).Invoke(edit, new object[] { new KeyEventArgs(Keys.Enter) });
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(edit, new object[] { new KeyEventArgs(Keys.Enter) });
             SelectState(dialog, name);
         }
 
@@ -409,61 +328,6 @@ namespace Librarian.Tests
         private static void CheckItem(Form dialog, string listName, string name, bool check)
         {
             Find<ListView>(dialog, listName).Items.Cast<ListViewItem>().Single(i => i.Text == name).Checked = check;
-        }
-
-        /// <summary>
-        /// As ProgramFixture.Answer, for a dialog whose type the test can't name (the file dialog's
-        /// form, a message box).
-        /// </summary>
-        private static void AnswerForm(string typeName, Action<Form> answer)
-        {
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == typeName && f.Visible);
-                if (dialog != null)
-                {
-                    timer.Dispose();
-                    answer(dialog);
-                }
-            };
-            timer.Start();
-        }
-
-        /// <summary>
-        /// Lets the refresh in flight end, stops polling and closes the main window.
-        /// </summary>
-        private static void Close(VaultManagerForm form)
-        {
-            ProgramFixture.DoEvents(300);
-            form.DataManager.Stop();
-            form.Close();
-            form.Dispose();
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, Private);
-                if (field != null)
-                    return (T)field.GetValue(target);
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        /// <summary>
-        /// Runs a private event handler, as its menu item or button would.
-        /// </summary>
-        private static void Call(object target, string handler)
-        {
-            target.GetType().GetMethod(handler, Private).Invoke(target, new object[] { null, EventArgs.Empty });
         }
     }
 }
