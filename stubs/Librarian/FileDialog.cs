@@ -34,12 +34,10 @@ namespace Seagull.Librarian
         /// </summary>
         public bool OverwritePrompt { get; set; }
         /// <summary>
-        /// On Save, the user confirms creating a file that does not exist.
+        /// Accepted for the callers, which never ask for a prompt before a file is made; this
+        /// dialog has only its basic view and no preview pane.
         /// </summary>
         public bool CreatePrompt { get; set; }
-        /// <summary>
-        /// Accepted for the callers; this dialog has only its basic view and no preview pane.
-        /// </summary>
         public bool ShowBasicView { get; set; }
         public bool ShowPreview { get; set; }
         /// <summary>

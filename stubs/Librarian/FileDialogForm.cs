@@ -234,9 +234,6 @@ namespace Seagull.Librarian
                 if (File.Exists(path) && _dialog.OverwritePrompt
                     && Tell(String.Format("{0} already exists.\nDo you want to replace it?", path), MessageBoxButtons.YesNo) != DialogResult.Yes)
                     return;
-                if (!File.Exists(path) && _dialog.CreatePrompt
-                    && Tell(String.Format("{0} does not exist.\nDo you want to create it?", path), MessageBoxButtons.YesNo) != DialogResult.Yes)
-                    return;
                 paths = new[] { path };
             }
             else if (_dialog.CheckFileExists)
