@@ -44,7 +44,7 @@ namespace Librarian.Controls
         /// </summary>
         public List<T> Selection
         {
-            get { return _control.SelectedRows.Row.Where(r => r.Record != null).Select(r => (T)r.Record.Tag).ToList(); }
+            get { return _control.SelectedRows.Row.Select(r => (T)r.Record.Tag).ToList(); }
         }
 
         /// <summary>
@@ -242,9 +242,9 @@ namespace Librarian.Controls
             var point = new Point(e.x, e.y);
             if (e.header)
             {
-                _fieldsMenu?.DropDown.Show(point);
+                _fieldsMenu.DropDown.Show(point);
             }
-            else if (_menu != null)
+            else
             {
                 ContextMenuZone = ContextMenuZoneType.Rows;
                 try

@@ -127,33 +127,15 @@ namespace AxXtremeDockingPane
             }
             else
             {
-                // Beside all the panes, a root split of the same direction takes the pane at its
-                // edge; beside one pane, a parent split of the same direction takes it next to
-                // that pane. Otherwise the anchor is wrapped in a new split.
-                Node split;
-                int index;
-                if (neighbour == null && anchor.Pane == null && anchor.Vertical == vertical)
-                {
-                    split = anchor;
-                    index = before ? 0 : split.Children.Count;
-                }
-                else if (neighbour != null && anchor.Parent != null && anchor.Parent.Vertical == vertical)
-                {
-                    split = anchor.Parent;
-                    index = split.Children.IndexOf(anchor) + (before ? 0 : 1);
-                }
+                // The neighbour (or all the panes) and the new pane share a new split in its place.
+                Node split = new Node { Vertical = vertical, Parent = anchor.Parent };
+                if (anchor.Parent == null)
+                    _root = split;
                 else
-                {
-                    split = new Node { Vertical = vertical, Parent = anchor.Parent };
-                    if (anchor.Parent == null)
-                        _root = split;
-                    else
-                        anchor.Parent.Children[anchor.Parent.Children.IndexOf(anchor)] = split;
-                    split.Children.Add(anchor);
-                    anchor.Parent = split;
-                    index = before ? 0 : 1;
-                }
-                split.Children.Insert(index, node);
+                    anchor.Parent.Children[anchor.Parent.Children.IndexOf(anchor)] = split;
+                split.Children.Add(anchor);
+                anchor.Parent = split;
+                split.Children.Insert(before ? 0 : 1, node);
                 node.Parent = split;
             }
 

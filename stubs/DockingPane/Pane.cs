@@ -11,7 +11,6 @@ namespace XtremeDockingPane
         private readonly AxDockingPane _owner;
         private string _title;
         private bool _closed;
-        private int _handle;
 
         internal Pane(AxDockingPane owner, int id, int width, int height)
         {
@@ -60,12 +59,7 @@ namespace XtremeDockingPane
         /// </summary>
         public int Handle
         {
-            get { return _handle; }
-            set
-            {
-                _handle = value;
-                Frame.Controls.Add(Control.FromHandle(new IntPtr(value)));
-            }
+            set { Frame.Controls.Add(Control.FromHandle(new IntPtr(value))); }
         }
 
         /// <summary>

@@ -137,7 +137,7 @@ namespace AxXtremeReportControl
             }
             set
             {
-                if (value != null && value.Item != null)
+                if (value != null)
                 {
                     ChangeSelection(() =>
                     {
@@ -166,16 +166,11 @@ namespace AxXtremeReportControl
         }
 
         /// <summary>
-        /// Registers the image shown for an icon id (ReportRecordItem.Icon). A null image is skipped.
+        /// Registers the image shown for an icon id (ReportRecordItem.Icon).
         /// </summary>
         public void AddIcon(int id, Image image)
         {
-            if (image != null)
-            {
-                string key = IconKey(id);
-                _icons.Images.RemoveByKey(key);
-                _icons.Images.Add(key, image);
-            }
+            _icons.Images.Add(IconKey(id), image);
         }
 
         /// <summary>
@@ -298,15 +293,12 @@ namespace AxXtremeReportControl
 
         /// <summary>
         /// Shows or hides a column as the user's choice, and raises ColumnOrderChangedEx with the
-        /// reason. A column that does not allow removal stays.
+        /// reason.
         /// </summary>
         public void ShowColumn(ReportColumn column, bool show)
         {
-            if (column.Visible != show && (show || column.AllowRemove))
-            {
-                column.Visible = show;
-                OnColumnOrderChanged(show ? XTPReportColumnOrderChangedReason.xtpColumnShown : XTPReportColumnOrderChangedReason.xtpColumnRemoved);
-            }
+            column.Visible = show;
+            OnColumnOrderChanged(show ? XTPReportColumnOrderChangedReason.xtpColumnShown : XTPReportColumnOrderChangedReason.xtpColumnRemoved);
         }
 
         /// <summary>
@@ -383,10 +375,7 @@ namespace AxXtremeReportControl
 
         internal void SelectRow(ReportRow row, bool selected)
         {
-            if (row.Item != null)
-            {
-                ChangeSelection(() => SelectItem(row, selected));
-            }
+            ChangeSelection(() => SelectItem(row, selected));
         }
 
         internal void RemoveRow(ReportRecord record)

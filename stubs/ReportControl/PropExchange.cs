@@ -40,14 +40,10 @@ namespace XtremeReportControl
         /// </summary>
         public void ExchangeInt(string name, ref int value, int defaultValue)
         {
-            var element = _root.Elements("Int").FirstOrDefault(e => (string)e.Attribute("Name") == name);
             if (IsLoading)
             {
+                var element = _root.Elements("Int").FirstOrDefault(e => (string)e.Attribute("Name") == name);
                 value = element != null ? (int)element.Attribute("Value") : defaultValue;
-            }
-            else if (element != null)
-            {
-                element.SetAttributeValue("Value", value);
             }
             else
             {

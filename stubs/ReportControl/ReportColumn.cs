@@ -45,7 +45,7 @@ namespace XtremeReportControl
         }
 
         /// <summary>
-        /// False keeps the user from hiding the column.
+        /// False: the column chooser does not offer to hide the column.
         /// </summary>
         public bool AllowRemove { get; set; } = true;
 

@@ -21,7 +21,7 @@ namespace XtremeReportControl
 
         public bool Selected
         {
-            get { return Item != null && Item.Selected; }
+            get { return Item.Selected; }
             set { _owner.SelectRow(this, value); }
         }
 
