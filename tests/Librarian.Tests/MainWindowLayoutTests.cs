@@ -14,11 +14,6 @@ namespace Librarian.Tests
     {
         private const string TestView = "MainWindowLayoutTests";
 
-        private static T Field<T>(VaultManagerForm form, string name)
-        {
-            return (T)typeof(VaultManagerForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
         private static void Invoke(VaultManagerForm form, string handler, object sender, EventArgs e)
         {
             typeof(VaultManagerForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { sender, e });
@@ -31,7 +26,7 @@ namespace Librarian.Tests
         private static void ClickViewItem(VaultManagerForm form, string item)
         {
             Invoke(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
-            Field<ToolStripMenuItem>(form, item).PerformClick();
+            Ui.Field<ToolStripMenuItem>(form, item).PerformClick();
         }
 
         /// <summary>
@@ -39,7 +34,7 @@ namespace Librarian.Tests
         /// </summary>
         private static void EnterAddress(VaultManagerForm form, string address)
         {
-            ToolStripComboBox box = Field<ToolStripComboBox>(form, "addressComboBox");
+            ToolStripComboBox box = Ui.Field<ToolStripComboBox>(form, "addressComboBox");
             box.Text = address;
             Invoke(form, "addressComboBox_KeyDown", box, new KeyEventArgs(Keys.Return));
             ProgramFixture.DoEvents(100);
@@ -63,9 +58,9 @@ namespace Librarian.Tests
                 VaultManagerForm form = ProgramFixture.OpenMainForm();
                 try
                 {
-                    AxDockingPane dockingPane = Field<AxDockingPane>(form, "dockingPane");
-                    ToolStrip addressStrip = Field<ToolStrip>(form, "addressStrip");
-                    ToolStripMenuItem historyItem = Field<ToolStripMenuItem>(form, "vaultMenu_View_FileHistoryPane");
+                    AxDockingPane dockingPane = Ui.Field<AxDockingPane>(form, "dockingPane");
+                    ToolStrip addressStrip = Ui.Field<ToolStrip>(form, "addressStrip");
+                    ToolStripMenuItem historyItem = Ui.Field<ToolStripMenuItem>(form, "vaultMenu_View_FileHistoryPane");
                     form.LoadView(ViewSettings.DefaultView);
                     ProgramFixture.DoEvents(100);
 
@@ -100,7 +95,7 @@ namespace Librarian.Tests
                     Assert.False(form.HistoryPane.Visible);
                     Assert.False(addressStrip.Visible);
                     Assert.True(form.ShowDeletedItems);
-                    Assert.True(Field<ToolStripMenuItem>(form, "vaultMenu_View_ShowDeletedItemsToolStripMenuItem").Checked);
+                    Assert.True(Ui.Field<ToolStripMenuItem>(form, "vaultMenu_View_ShowDeletedItemsToolStripMenuItem").Checked);
                     Assert.Equal(Properties.Resources.historyPaneTitle, history.Title);
                     Invoke(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
                     Assert.False(historyItem.Checked);
@@ -149,7 +144,7 @@ namespace Librarian.Tests
                     // An unknown path: a warning, and the selection stays.
                     EnterAddress(form, "Nowhere");
                     Assert.Single(warnings);
-                    Assert.Equal("vault://Nowhere", Field<ToolStripComboBox>(form, "addressComboBox").Text);
+                    Assert.Equal("vault://Nowhere", Ui.Field<ToolStripComboBox>(form, "addressComboBox").Text);
                     Assert.Equal("vault://Docs", form.DirectoryPane.SelectedDirectory);
                 }
                 finally
@@ -176,8 +171,8 @@ namespace Librarian.Tests
                     {
                         form.UpdateAddressBar("F" + i.ToString("00"));
                     }
-                    List<string> recent = Field<List<string>>(form, "_recentItemList");
-                    ToolStripComboBox box = Field<ToolStripComboBox>(form, "addressComboBox");
+                    List<string> recent = Ui.Field<List<string>>(form, "_recentItemList");
+                    ToolStripComboBox box = Ui.Field<ToolStripComboBox>(form, "addressComboBox");
                     Assert.Equal(Enumerable.Range(1, 20).Select(i => "F" + i.ToString("00")), recent);
                     Assert.Equal(20, box.Items.Count);
                     Assert.DoesNotContain("F00", box.Items.Cast<string>());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -78,7 +79,7 @@ namespace Librarian.Tests
                 VaultManagerForm form = OpenLabels();
                 try
                 {
-                    AxReportControl list = Get<AxReportControl>(form.HistoryPane, "historyReportControl");
+                    AxReportControl list = Ui.Field<AxReportControl>(form.HistoryPane, "historyReportControl");
                     form.HistoryPane.SetCurrentFile(Folder + "/B.btw");
                     ProgramFixture.WaitFor(() => list.Rows.Count() == 3);
                     ReportRow[] rows = list.Rows.ToArray();
@@ -90,7 +91,7 @@ namespace Librarian.Tests
                     // View Comments hides the comments.
                     Assert.Equal(2, Items(list).Count(i => i.Tag == null));
                     Assert.Equal(8, Items(list).Length);
-                    ToolStripButton viewComments = Get<ToolStripButton>(form.HistoryPane, "historyPaneToolStrip_ViewComments");
+                    ToolStripButton viewComments = Ui.Field<ToolStripButton>(form.HistoryPane, "historyPaneToolStrip_ViewComments");
                     viewComments.PerformClick();
                     Assert.Equal(5, Items(list).Length);
                     viewComments.PerformClick();
@@ -117,7 +118,7 @@ namespace Librarian.Tests
                 try
                 {
                     AxReportControl list = FileList(form);
-                    ToolStripMenuItem fields = Get<ToolStripMenuItem>(form.FilesPane, "fileMenu_Fields");
+                    ToolStripMenuItem fields = Ui.Field<ToolStripMenuItem>(form.FilesPane, "fileMenu_Fields");
                     Assert.Equal(list.Columns.Count(), fields.DropDownItems.Count);
                     ReportColumn commentColumn = list.Columns.Find(7);
                     ToolStripItem commentItem = fields.DropDownItems.Cast<ToolStripItem>().Single(i => i.Tag == commentColumn);
@@ -177,13 +178,13 @@ namespace Librarian.Tests
                     Assert.Equal("B.btw", row.Record[0].Value);
 
                     // A name with a reserved character is refused with a warning.
-                    int warnings = 0;
-                    using (AnswerDialogs(form, () => warnings++))
+                    List<Form> warnings = new List<Form>();
+                    using (ProgramFixture.AnswerEvery(form, warnings))
                     {
                         box = Rename(form, list);
                         box.Text = "B?.btw";
                         Press(box, Keys.Enter);
-                        ProgramFixture.WaitFor(() => warnings == 1);
+                        ProgramFixture.WaitFor(() => warnings.Count == 1);
                         Assert.False(row.Record[0].Editable);
                         Assert.True(Vault.Exists(Folder + "/B.btw"));
 
@@ -193,7 +194,7 @@ namespace Librarian.Tests
                         ProgramFixture.WaitFor(() => Names(list).Contains("B2.btw"));
                         Assert.True(Vault.Exists(Folder + "/B2.btw"));
                         Assert.False(Vault.Exists(Folder + "/B.btw"));
-                        Assert.Equal(1, warnings);
+                        Assert.Single(warnings);
                     }
                 }
                 finally
@@ -212,11 +213,11 @@ namespace Librarian.Tests
                 VaultManagerForm form = OpenLabels();
                 try
                 {
-                    AxReportControl history = Get<AxReportControl>(form.HistoryPane, "historyReportControl");
+                    AxReportControl history = Ui.Field<AxReportControl>(form.HistoryPane, "historyReportControl");
                     form.HistoryPane.SetCurrentFile(Folder + "/B.btw");
                     ProgramFixture.WaitFor(() => history.Rows.Count() == 2);
                     history.Rows.First().Selected = true;
-                    ContextMenuStrip menu = Get<ContextMenuStrip>(form.HistoryPane, "historyMenu");
+                    ContextMenuStrip menu = Ui.Field<ContextMenuStrip>(form.HistoryPane, "historyMenu");
                     ListView view = history.Controls.OfType<ListView>().Single();
 
                     // Opened without the mouse, as by the menu key, the history menu stays shut;
@@ -229,7 +230,7 @@ namespace Librarian.Tests
                     menu.Close();
 
                     // A right-click on the Files pane's headers opens its Fields submenu.
-                    ToolStripMenuItem fields = Get<ToolStripMenuItem>(form.FilesPane, "fileMenu_Fields");
+                    ToolStripMenuItem fields = Ui.Field<ToolStripMenuItem>(form.FilesPane, "fileMenu_Fields");
                     RightClick(FileList(form).Controls.OfType<ListView>().Single(), new Point(5, 2));
                     Assert.True(fields.DropDown.Visible);
                     fields.DropDown.Close();
@@ -287,12 +288,7 @@ namespace Librarian.Tests
 
         private static AxReportControl FileList(VaultManagerForm form)
         {
-            return Get<AxReportControl>(form.FilesPane, "fileReportControl");
-        }
-
-        private static T Get<T>(object pane, string field)
-        {
-            return (T)pane.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pane);
+            return Ui.Field<AxReportControl>(form.FilesPane, "fileReportControl");
         }
 
         private static string[] Names(AxReportControl list)
@@ -328,25 +324,6 @@ namespace Librarian.Tests
             object[] message = { Message.Create(view.Handle, 0x7B, view.Handle, new IntPtr(screen.Y << 16 | screen.X & 0xFFFF)) };
             typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, message);
             ProgramFixture.DoEvents(100);
-        }
-
-        /// <summary>
-        /// Answers each message box over the main window with its first button, until disposed.
-        /// </summary>
-        private static IDisposable AnswerDialogs(VaultManagerForm form, Action answered)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible);
-                if (box != null)
-                {
-                    answered();
-                    box.Controls.OfType<Button>().First().PerformClick();
-                }
-            };
-            timer.Start();
-            return timer;
         }
 
         /// <summary>
