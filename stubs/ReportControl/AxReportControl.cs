@@ -829,8 +829,9 @@ namespace AxXtremeReportControl
                 if (!changing.cancel)
                 {
                     item.Value = text;
-                    UpdateRecord(item.Record, false);
                     ValueChanged?.Invoke(this, new _DReportControlEvents_ValueChangedEvent { column = _editColumn, item = item });
+                    // The row shows the value as the handler leaves it, which may be the old one.
+                    UpdateRecord(item.Record, false);
                     return;
                 }
             }

@@ -155,7 +155,7 @@ namespace Librarian.Tests
         }
 
         [Fact]
-        public void RenamingInPlace_SelectsTheName_RefusesAReservedCharacter_AndRenames()
+        public void RenamingInPlace_SelectsTheName_RefusesAReservedCharacterOrATakenName_AndRenames()
         {
             using (new TestVault())
             {
@@ -195,6 +195,14 @@ namespace Librarian.Tests
                         Assert.True(Vault.Exists(Folder + "/B2.btw"));
                         Assert.False(Vault.Exists(Folder + "/B.btw"));
                         Assert.Single(warnings);
+
+                        // A name already taken is refused by the vault; the row shows its name again.
+                        ProgramFixture.WaitFor(() => form.DataManager.GetVaultItem(Folder + "/B2.btw") != null);
+                        box = Rename(form, list);
+                        box.Text = "c.btw";
+                        Press(box, Keys.Enter);
+                        ProgramFixture.WaitFor(() => warnings.Count == 2);
+                        Assert.Equal(new[] { "a.txt", "B2.btw", "c.btw" }, Items(list).Select(i => i.Text));
                     }
                 }
                 finally
