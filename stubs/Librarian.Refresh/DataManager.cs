@@ -44,7 +44,7 @@ namespace Seagull.Librarian.Refresh
         private int _historyVersion;
 
         /// <summary>
-        /// Raised by each Start and Stop, so that a poll begun before a Stop reports nothing.
+        /// Raised by each Start and Stop, so that a poll begun before a Stop keeps nothing after it.
         /// </summary>
         private int _pollGeneration;
         private Timer _timer;
@@ -105,7 +105,8 @@ namespace Seagull.Librarian.Refresh
         }
 
         /// <summary>
-        /// Stops polling without waiting for a poll in flight, which then reports nothing.
+        /// Stops polling without waiting for a poll in flight, which reports nothing unless it
+        /// has already kept what it read.
         /// </summary>
         public void Stop()
         {
@@ -195,15 +196,15 @@ namespace Seagull.Librarian.Refresh
         }
 
         /// <summary>
-        /// The item last sent under the key (a file path, "path?t{id}" for a transaction, or a
-        /// folder path); null when none was.
+        /// The item last sent under the key (a file path, or "path?t{id}" for a transaction); null
+        /// when none was.
         /// </summary>
         public VaultItem GetVaultItem(string key)
         {
             lock (_sync)
             {
                 VaultItem item;
-                if (_files.TryGetValue(key, out item) || _transactions.TryGetValue(key, out item) || _directories.TryGetValue(key, out item))
+                if (_files.TryGetValue(key, out item) || _transactions.TryGetValue(key, out item))
                     return item;
                 return null;
             }
@@ -275,11 +276,10 @@ namespace Seagull.Librarian.Refresh
                 error = ex;
             }
 
-            lock (_sync)
-            {
-                if (generation != _pollGeneration)
-                    return;
-            }
+            // Stopped before it kept what it read. Once kept, the changes are reported even after a
+            // Stop: the next refresh compares against them, so dropping them would lose them.
+            if (changes == null && error == null)
+                return;
 
             RefreshedEventHandler handler = Refreshed;
             try
