@@ -99,7 +99,7 @@ namespace Seagull.Librarian.Core
         /// The folder, or the file at its latest revision, at the revision the path names, or at
         /// the latest revision whose published flag matches the template's IsPublished; null when
         /// there is no such item or revision. Every property but the content is filled, whatever
-        /// is asked for; FileData and PreviewData only when FileData is asked for.
+        /// is asked for; FileData only when it is asked for.
         /// </summary>
         public static VaultItem Get(string path, IEnumerable<VaultItem.Property> properties, VaultItem template)
         {
@@ -388,8 +388,8 @@ namespace Seagull.Librarian.Core
             {
                 Row row = FindExisting(db, itemPath);
                 CheckNotLockedByOther(row);
-                if (fileStateId != null && db.Scalar("SELECT 1 FROM states WHERE id = @id", "@id", fileStateId) == null)
-                    throw new VaultException("There is no workflow state " + fileStateId + ".", VaultException.Code.InvalidPath, pathAndRevision);
+                if (fileStateId != null)
+                    Workflow.CheckStateExists(db, fileStateId.Value, pathAndRevision);
                 int newRevision = row.Latest + 1;
                 if (db.Execute("INSERT INTO revisions (item_id, revision, content, preview, size, comment, time, user, computer, state_id) " +
                     "SELECT item_id, @new, content, preview, size, @comment, @time, @user, @computer, " +
@@ -452,7 +452,7 @@ namespace Seagull.Librarian.Core
             using (VaultDatabase db = new VaultDatabase(false))
                 return db.Query(r => ReadItem(r, content),
                     "SELECT " + ItemColumns + "t.revision, r.size, t.comment, t.time, t.user, t.computer, t.state, s.published, t.id, t.action" +
-                    (content ? ", r.content, r.preview" : "") +
+                    (content ? ", r.content" : "") +
                     " FROM transactions t JOIN items i ON i.id = t.item_id" +
                     " LEFT JOIN revisions r ON r.item_id = t.item_id AND r.revision = t.revision" +
                     " LEFT JOIN states s ON s.id = r.state_id WHERE i.path = @path ORDER BY t.id", "@path", Normalize(path));
@@ -461,7 +461,7 @@ namespace Seagull.Librarian.Core
         private static string SelectItems(bool content, string revision)
         {
             return "SELECT " + ItemColumns + "r.revision, r.size, r.comment, r.time, r.user, r.computer, s.name, s.published, NULL, NULL" +
-                (content ? ", r.content, r.preview" : "") +
+                (content ? ", r.content" : "") +
                 " FROM items i LEFT JOIN revisions r ON r.item_id = i.id AND r.revision = " + revision +
                 " LEFT JOIN states s ON s.id = r.state_id";
         }
@@ -488,7 +488,8 @@ namespace Seagull.Librarian.Core
                 item.Size = reader.IsDBNull(7) ? 0 : Convert.ToInt32(reader.GetValue(7));
                 item.Comment = reader.IsDBNull(8) ? null : reader.GetString(8);
                 item.ModifiedTime = ToLocalTime(reader.GetValue(9));
-                // A checked-out file names the user holding it (Obs. A11); a transaction, its own.
+                // A checked-out file names the user holding it, as the files pane shows the lock
+                // owner from DomainUserName; a transaction names its own.
                 string user = lockUser != null && !transaction ? lockUser : (reader.IsDBNull(10) ? string.Empty : reader.GetString(10));
                 item.DomainUserName = user;
                 item.UserName = user.Substring(user.LastIndexOf('\\') + 1);
@@ -503,10 +504,7 @@ namespace Seagull.Librarian.Core
                 item.Action = reader.GetString(15);
             }
             if (content)
-            {
                 item.FileData = reader.IsDBNull(16) ? null : (byte[])reader.GetValue(16);
-                item.PreviewData = reader.IsDBNull(17) ? null : (byte[])reader.GetValue(17);
-            }
             return item;
         }
 

@@ -18,7 +18,7 @@ namespace Seagull.Librarian.Core
         private const string SettingKey = "VaultConnectionString";
         private const string LocalApplicationDataToken = "%LocalApplicationData%";
         private const string ProviderName = "Mono.Data.Sqlite";
-        internal const int SchemaVersion = 200;
+        private const int SchemaVersion = 200;
 
         private const string Schema = @"
 CREATE TABLE IF NOT EXISTS items (
@@ -83,9 +83,7 @@ PRAGMA user_version = 200;";
         /// </summary>
         internal VaultDatabase(bool write)
         {
-            if (_connectionString == null)
-                Connect();
-            _connection = Open(_connectionString);
+            _connection = Open(ConnectionString);
             if (write)
                 _transaction = _connection.BeginTransaction();
         }

@@ -52,7 +52,7 @@ namespace Seagull.Librarian.Core
         public byte[] FileData { get { return Read<byte[]>(Property.FileData); } set { this[Property.FileData] = value; } }
 
         /// <summary>
-        /// The revision's preview image; filled together with FileData.
+        /// The preview image that Put keeps with a new revision; Get does not fill it.
         /// </summary>
         public byte[] PreviewData { get; set; }
 

@@ -74,8 +74,7 @@ namespace Seagull.Librarian.Core
             using (VaultDatabase db = new VaultDatabase(true))
             {
                 Vault.Row row = Vault.FindExisting(db, path);
-                if (db.Scalar("SELECT 1 FROM states WHERE id = @id", "@id", fileStateId) == null)
-                    throw new VaultException("There is no workflow state " + fileStateId + ".", VaultException.Code.InvalidPath, pathAndRevision);
+                CheckStateExists(db, fileStateId, pathAndRevision);
                 int target = revision ?? row.Latest;
                 if (db.Execute("UPDATE revisions SET state_id = @state WHERE item_id = @item AND revision = @revision",
                     "@state", fileStateId, "@item", row.Id, "@revision", target) == 0)
@@ -134,6 +133,15 @@ namespace Seagull.Librarian.Core
                 }
                 db.Commit();
             }
+        }
+
+        /// <summary>
+        /// Throws when there is no state with the id.
+        /// </summary>
+        internal static void CheckStateExists(VaultDatabase db, int id, string path)
+        {
+            if (db.Scalar("SELECT 1 FROM states WHERE id = @id", "@id", id) == null)
+                throw new VaultException("There is no workflow state " + id + ".", VaultException.Code.InvalidPath, path);
         }
 
         /// <summary>
