@@ -273,14 +273,6 @@ namespace Librarian.Tests
             return Field<AxReportControl>(pane, control).Records.Single(r => (string)r.Tag == key);
         }
 
-        /// <summary>
-        /// Selects the row of the record as a click would.
-        /// </summary>
-        public static void Select(Control pane, string control, string key)
-        {
-            Field<AxReportControl>(pane, control).Rows.Single(r => r.Record != null && (string)r.Record.Tag == key).Selected = true;
-        }
-
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
