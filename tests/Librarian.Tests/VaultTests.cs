@@ -87,6 +87,8 @@ namespace Librarian.Tests
             Ui.OnMainForm(form =>
             {
                 Ui.Put("vault://Box/in.btw", "x");
+                Ui.Put("vault://Gone/out.btw", "y");
+                Vault.Delete("vault://Gone");
                 Ui.Refresh(form, () => Ui.Folders(form).Contains("vault://Box"));
                 Assert.True(form.DirectoryPane.SelectDirectory("vault://Box"));
                 Ui.AnswerMessageBox(DialogResult.OK);
@@ -95,19 +97,19 @@ namespace Librarian.Tests
                 Assert.True(Vault.Get("vault://Box/in.btw", VaultItem.Property.Deleted).IsDeleted);
 
                 form.ShowDeletedItems = true;
-                Ui.Refresh(form, () => Ui.Folders(form).Contains("vault://Box"));
+                Ui.Refresh(form, () => Ui.Folders(form).Contains("vault://Box") && Ui.Folders(form).Contains("vault://Gone"));
                 Assert.True(form.DirectoryPane.SelectDirectory("vault://Box"));
                 form.DirectoryPane.UndeleteDirectory();
                 Assert.False(Vault.Get("vault://Box", VaultItem.Property.Deleted).IsDeleted);
                 Assert.Equal(new[] { "Added", "Deleted", "Undeleted" }, Ui.HistoryOf("vault://Box/in.btw").Select(t => t.Action));
 
-                List<VaultItem> file = new List<VaultItem> { Vault.Get("vault://Box/in.btw", VaultItem.Property.Path) };
-                Ui.AnswerMessageBox(DialogResult.OK);
-                Ui.Run(done => VaultActions.Delete(file, done));
+                // A purged folder takes its files with it.
+                Assert.True(form.DirectoryPane.SelectDirectory("vault://Gone"));
                 Ui.AnswerOk<CustomMessageForm>();
-                Ui.Run(done => VaultActions.Purge(file, done));
-                Assert.False(Vault.Exists("vault://Box/in.btw"));
-                Assert.True(Vault.Exists("vault://Box"));
+                Ui.Invoke(form.DirectoryPane, "directoryMenuPurge_Click");
+                Assert.False(Vault.Exists("vault://Gone/out.btw"));
+                Assert.False(Vault.Exists("vault://Gone"));
+                Assert.True(Vault.Exists("vault://Box/in.btw"));
             });
         }
 
