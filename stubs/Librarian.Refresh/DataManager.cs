@@ -106,7 +106,7 @@ namespace Seagull.Librarian.Refresh
 
         /// <summary>
         /// Stops polling without waiting for a poll in flight, which reports nothing unless it
-        /// has already kept what it read.
+        /// has already kept its changes.
         /// </summary>
         public void Stop()
         {
@@ -276,10 +276,16 @@ namespace Seagull.Librarian.Refresh
                 error = ex;
             }
 
-            // Stopped before it kept what it read. Once kept, the changes are reported even after a
-            // Stop: the next refresh compares against them, so dropping them would lose them.
-            if (changes == null && error == null)
-                return;
+            // Changes the poll has kept are reported even after a Stop: the next refresh compares
+            // against them, so dropping them would lose them.
+            if (changes == null)
+            {
+                lock (_sync)
+                {
+                    if (generation != _pollGeneration)
+                        return;
+                }
+            }
 
             RefreshedEventHandler handler = Refreshed;
             try
