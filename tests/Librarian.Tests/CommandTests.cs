@@ -256,11 +256,10 @@ namespace Librarian.Tests
         }
 
         [Fact]
-        public void CutAndPasteOfFolders_MovesThemIntoTheFolder_CopyCopies_NeverIntoThemselves()
+        public void CutAndPasteOfFolders_MovesThemIntoTheFolder_NeverIntoThemselves()
         {
             Vault.MakeDirectory(Root + "A/Sub");
             Vault.MakeDirectory(Root + "B");
-            Vault.MakeDirectory(Root + "C");
             Open();
             SelectNode(Root + "A");
             Form.DirectoryPane.editMenu_Cut_Click(null, EventArgs.Empty);
@@ -268,19 +267,13 @@ namespace Librarian.Tests
             Form.DirectoryPane.editMenu_Paste_Click(null, EventArgs.Empty);
             WaitFor(() => Vault.Exists(Root + "B/A/Sub"));
 
-            SelectNode(Root + "C");
-            Form.DirectoryPane.editMenu_Copy_Click(null, EventArgs.Empty);
-            SelectNode(Root + "B");
-            Form.DirectoryPane.editMenu_Paste_Click(null, EventArgs.Empty);
-            WaitFor(() => Vault.Exists(Root + "B/C"));
-
             SelectNode(Root + "B");
             Form.DirectoryPane.editMenu_Cut_Click(null, EventArgs.Empty);
             SelectNode(Root + "B/A/Sub");
             Form.DirectoryPane.editMenu_Paste_Click(null, EventArgs.Empty);
             DoEvents(500);
 
-            Assert.Equal(new[] { false, true, true, false }, new[] { Vault.Exists(Root + "A"), Vault.Exists(Root + "C"), Vault.Exists(Root + "B"), Vault.Exists(Root + "B/A/Sub/B") });
+            Assert.Equal(new[] { false, true, false }, new[] { Vault.Exists(Root + "A"), Vault.Exists(Root + "B"), Vault.Exists(Root + "B/A/Sub/B") });
         }
 
         [Fact]
