@@ -1376,13 +1376,14 @@ namespace Librarian.Directory
                 directoryTreeView.SelectedNode.EndEdit(false);
             }
 
-            // Adding a ToolStripItem to another menu takes it out of directoryMenu. The clipboard
-            // items and their separator stay behind.
+            // Each item is taken out of directoryMenu before it is added to the other menu (Mono
+            // leaves it in both otherwise). The clipboard items and their separator stay behind.
             foreach (ToolStripItem item in _menuItems)
             {
                 if (item != editMenu_Copy && item != editMenu_Cut && item != editMenu_Paste && item != editMenu_Seperator
                     && item != editMenu_Select_All)
                 {
+                    directoryMenu.Items.Remove(item);
                     menuItem.DropDownItems.Add(item);
                 }
             }
@@ -1397,6 +1398,7 @@ namespace Librarian.Directory
             // AddMenuItems call subscribes again without handlers piling up.
             foreach (ToolStripItem item in _menuItems)
             {
+                item.Owner.Items.Remove(item);
                 directoryMenu.Items.Add(item);
             }
 

@@ -782,7 +782,7 @@ namespace Librarian.Files
 				else if ((i != editMenu_Cut) && (i != editMenu_Copy) && (i != editMenu_Paste) && (i != editMenu_SelectAll_Seperator) && (i != editMenu_SelectAll))
 				{
 					if (i.Available)
-					{ menuItem.DropDownItems.Add(i); }
+					{ fileMenu.Items.Remove(i); menuItem.DropDownItems.Add(i); }
 				}
 			}
 
@@ -796,6 +796,7 @@ namespace Librarian.Files
 			// AddMenuItems call gets exactly one restore.
 			foreach (var i in this._menuItems)
 			{
+				i.Owner.Items.Remove(i);
 				this.fileMenu.Items.Add(i);
 			}
 

@@ -342,6 +342,37 @@ namespace Librarian.Tests
         }
 
         [Fact]
+        public void FileMenuAndContextMenu_EachPaneItemStandsOnlyInTheMenuThatIsOpen()
+        {
+            Put(Root + "a.txt", "alpha");
+            Open();
+            ToolStripMenuItem file = Ui.Field<ToolStripMenuItem>(Form, "vaultMenu_File");
+            foreach (string menuName in new[] { "directoryMenu", "fileMenu" })
+            {
+                Control pane = menuName == "fileMenu" ? (Control)Form.FilesPane : Form.DirectoryPane;
+                SelectNode(Root);
+                SelectFiles(Root, "a.txt");
+                (pane == Form.FilesPane ? Ui.Field<Control>(pane, "fileReportControl") : Tree).Focus();
+                WaitFor(() => pane.ContainsFocus);
+                ContextMenuStrip context = Ui.Field<ContextMenuStrip>(pane, menuName);
+                ToolStripItem[] items = Ui.Field<ToolStripItem[]>(pane, "_menuItems");
+                for (int opening = 0; opening < 2; opening++)
+                {
+                    file.ShowDropDown();
+                    ToolStripItem[] moved = items.Where(i => file.DropDownItems.Contains(i)).ToArray();
+                    Assert.Contains(items.First(i => i.Name.EndsWith("Delete")), moved);
+                    Assert.DoesNotContain(context.Items.Cast<ToolStripItem>(), i => moved.Contains(i));
+                    file.HideDropDown();
+                    context.Show(pane, 10, 10);
+                    Assert.True(context.Visible);
+                    Assert.Equal(items, context.Items.Cast<ToolStripItem>());
+                    Assert.DoesNotContain(file.DropDownItems.Cast<ToolStripItem>(), i => items.Contains(i));
+                    context.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void PurgeDeletedItems_RemovesEveryDeletedItemForGood()
         {
             Put(Root + "A/a.txt", "alpha");
