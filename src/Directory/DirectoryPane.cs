@@ -648,10 +648,22 @@ namespace Librarian.Directory
             }
 
             // KeyState bit 8 is the Ctrl key. Ctrl means copy; otherwise the drag is a move.
-            if ((e.KeyState & 8) == 8)
+            if ((KeyState(e) & 8) == 8)
                 e.Effect = DragDropEffects.Copy;
             else
                 e.Effect = DragDropEffects.Move;
+        }
+
+        /// <summary>
+        /// The drag's key state (bit 1 the left button, 2 the right one, 8 Ctrl). Mono reports 0 in
+        /// every drag event, so the buttons and keys are then read from Windows Forms.
+        /// </summary>
+        private static int KeyState(DragEventArgs e)
+        {
+            if (e.KeyState != 0)
+                return e.KeyState;
+            return ((Control.MouseButtons & MouseButtons.Left) != 0 ? 1 : 0) | ((Control.MouseButtons & MouseButtons.Right) != 0 ? 2 : 0)
+                | ((Control.ModifierKeys & Keys.Control) != 0 ? 8 : 0);
         }
 
         /// <summary>
@@ -896,9 +908,9 @@ namespace Librarian.Directory
 
             // KeyState bit 2 is the right mouse button. A right-button drag reports All, which
             // DragDrop turns into the Copy, Move or Cancel menu.
-            if ((e.KeyState & 2) == 2)
+            if ((KeyState(e) & 2) == 2)
                 e.Effect = DragDropEffects.All;
-            else if ((e.KeyState & 8) == 8)
+            else if ((KeyState(e) & 8) == 8)
                 e.Effect = DragDropEffects.Copy;
             else
                 e.Effect = DragDropEffects.Move;

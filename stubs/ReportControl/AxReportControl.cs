@@ -748,7 +748,7 @@ namespace AxXtremeReportControl
         private void list_MouseDown(object sender, MouseEventArgs e)
         {
             _dragStart = null;
-            var row = e.Button == MouseButtons.Left ? RowOf(_list.GetItemAt(e.X, e.Y)) : null;
+            var row = e.Button == MouseButtons.Left || e.Button == MouseButtons.Right ? RowOf(_list.GetItemAt(e.X, e.Y)) : null;
             if (row != null)
             {
                 // A press on a selected row may narrow the selection to it; a drag that follows
@@ -760,7 +760,7 @@ namespace AxXtremeReportControl
 
         private void list_MouseMove(object sender, MouseEventArgs e)
         {
-            if (_dragStart == null || e.Button != MouseButtons.Left)
+            if (_dragStart == null || (e.Button != MouseButtons.Left && e.Button != MouseButtons.Right))
             {
                 return;
             }
