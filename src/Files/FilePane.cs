@@ -1361,7 +1361,7 @@ namespace Librarian.Files
 						// The record is re-keyed to the new path before the refresh, so later
 						// updates find it under toPath.
 						_reportHelper.ReassignRecord(fromPath, toPath);
-						DataManager.SetHistoryPath(toPath);
+						VaultManagerForm.Instance.HistoryPane.RefreshView(toPath);
 						VaultManagerForm.Instance.RefreshView(false);
 					}
 				}

@@ -196,6 +196,13 @@ namespace Librarian.Tests
                         Assert.False(Vault.Exists(Folder + "/B.btw"));
                         Assert.Single(warnings);
 
+                        // The File History pane follows the file to its new name, with the rename listed.
+                        AxReportControl history = Ui.Field<AxReportControl>(form.HistoryPane, "historyReportControl");
+                        Func<ReportRow> renamed = () => history.Rows.FirstOrDefault(r => form.DataManager.GetVaultItem((string)r.Record.Tag)?.Action == "Renamed");
+                        ProgramFixture.WaitFor(() => renamed() != null);
+                        renamed().Selected = true;
+                        Assert.Equal(Folder + "/B2.btw", form.HistoryPane.CurrentSelection.Path);
+
                         // A name already taken is refused by the vault; the row shows its name again.
                         ProgramFixture.WaitFor(() => form.DataManager.GetVaultItem(Folder + "/B2.btw") != null);
                         box = Rename(form, list);
