@@ -54,7 +54,7 @@ namespace Librarian
 
             public override int GetHashCode(string s)
             {
-                return s.GetHashCode();
+                return StringComparer.InvariantCultureIgnoreCase.GetHashCode(s);
             }
         }
 

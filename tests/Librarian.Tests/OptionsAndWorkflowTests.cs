@@ -224,6 +224,31 @@ namespace Librarian.Tests
         }
 
         [Fact]
+        public void AStateDeletedAndAddedAgainInAnotherCase_KeepsItsFilesWithoutAsking()
+        {
+            AddReviewWorkflow();
+            Vault.Put(LabelPath, new VaultItem { FileData = new byte[] { 1 }, State = "Review" });
+            Open();
+            bool asked = false;
+            ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
+            {
+                SelectState(dialog, "Review");
+                Ui.Field<ToolStripButton>(dialog, "fileStatesToolStrip_Delete").PerformClick();
+                AddState(dialog, "review");
+                using (ProgramFixture.Answer<FileStateMappingForm>(mapping =>
+                {
+                    asked = true;
+                    Find<Button>(mapping, "okButton").PerformClick();
+                }))
+                    Find<Button>(dialog, "okButton").PerformClick();
+            });
+            Form.ShowWorkflowSetup();
+
+            Assert.False(asked);
+            Assert.Equal("review", new RepositoryClientSupport().GetCurrentState(LabelPath).Name);
+        }
+
+        [Fact]
         public void ChangeStateFromBothPanes_AndRollback_LeaveTheRevisionInTheStateChosen()
         {
             AddReviewWorkflow();
