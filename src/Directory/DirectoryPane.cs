@@ -1413,6 +1413,9 @@ namespace Librarian.Directory
                 item.Owner.Items.Remove(item);
                 directoryMenu.Items.Add(item);
             }
+            // Under Mono an item gets its place in directoryMenu only when the menu is laid out; the
+            // File menu item whose click closed the menu still needs it when that click ends.
+            directoryMenu.PerformLayout();
 
             ToolStripMenuItem button = sender as ToolStripMenuItem;
             button.DropDownClosed -= toolStripMenuItem_DropDownClosed;

@@ -799,6 +799,9 @@ namespace Librarian.Files
 				i.Owner.Items.Remove(i);
 				this.fileMenu.Items.Add(i);
 			}
+			// Under Mono an item gets its place in fileMenu only when the menu is laid out; the File
+			// menu item whose click closed the menu still needs it when that click ends.
+			this.fileMenu.PerformLayout();
 
 			var mi = sender as ToolStripMenuItem;
 			mi.DropDownClosed -= new EventHandler(toolStripMenuItem_DropDownClosed);

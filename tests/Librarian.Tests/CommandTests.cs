@@ -352,16 +352,27 @@ namespace Librarian.Tests
                 Control pane = menuName == "fileMenu" ? (Control)Form.FilesPane : Form.DirectoryPane;
                 SelectNode(Root);
                 SelectFiles(Root, "a.txt");
-                (pane == Form.FilesPane ? Ui.Field<Control>(pane, "fileReportControl") : Tree).Focus();
-                WaitFor(() => pane.ContainsFocus);
                 ContextMenuStrip context = Ui.Field<ContextMenuStrip>(pane, menuName);
                 ToolStripItem[] items = Ui.Field<ToolStripItem[]>(pane, "_menuItems");
                 for (int opening = 0; opening < 2; opening++)
                 {
+                    (pane == Form.FilesPane ? Ui.Field<Control>(pane, "fileReportControl") : Tree).Focus();
+                    WaitFor(() => pane.ContainsFocus);
                     file.ShowDropDown();
                     ToolStripItem[] moved = items.Where(i => file.DropDownItems.Contains(i)).ToArray();
                     Assert.Contains(items.First(i => i.Name.EndsWith("Delete")), moved);
                     Assert.DoesNotContain(context.Items.Cast<ToolStripItem>(), i => moved.Contains(i));
+                    if (opening == 0)
+                    {
+                        // Properties is clicked as the mouse does it, which closes the menu first.
+                        ToolStripItem properties = moved.First(i => i.Name.EndsWith("Properties"));
+                        MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, 1, properties.Bounds.X + 5, properties.Bounds.Y + 5, 0);
+                        Form shown = null;
+                        Click("cancelButton", dialog => shown = dialog);
+                        foreach (string step in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
+                            Call(file.DropDown, step, mouse);
+                        Assert.IsType<PropertyForm>(shown);
+                    }
                     file.HideDropDown();
                     context.Show(pane, 10, 10);
                     Assert.True(context.Visible);
