@@ -36,13 +36,17 @@ namespace Librarian
 
             /// <summary>
             /// Keys, and mouse buttons and wheel in or on the edge of a window; moving the mouse
-            /// still goes through.
+            /// still goes through. A modal dialog keeps its input: on Windows a message box runs
+            /// a loop of its own that no filter sees, while under Mono its input comes through here.
             /// </summary>
             public bool PreFilterMessage(ref Message m)
             {
-                return (m.Msg >= WM_KEYFIRST && m.Msg <= WM_KEYLAST)
+                bool input = (m.Msg >= WM_KEYFIRST && m.Msg <= WM_KEYLAST)
                     || (m.Msg >= WM_LBUTTONDOWN && m.Msg <= WM_MOUSELAST)
                     || (m.Msg >= WM_NCLBUTTONDOWN && m.Msg <= WM_NCMBUTTONDBLCLK);
+                Control target = input ? Control.FromHandle(m.HWnd) : null;
+                Form form = target == null ? null : target.FindForm();
+                return input && (form == null || !form.Modal);
             }
         }
     }

@@ -170,6 +170,31 @@ namespace Librarian.Tests
         }
 
         [Fact]
+        public void EmbeddedRevisionLog_WithTheProgramMissing_SaysSoInAMessageThatTakesKeys_WhileTheWindowTakesNone()
+        {
+            Put(Root + "label.btw", "label");
+            Open();
+            SelectFiles(Root, "label.btw");
+            bool[] taken = null;
+            Respond(message =>
+            {
+                // A key as the message loop meets it, first handed to the program's input filter.
+                Func<Control, bool> takes = control =>
+                {
+                    Message key = Message.Create(control.Handle, 0x0100, (IntPtr)Keys.Enter, IntPtr.Zero);
+                    return !Application.FilterMessage(ref key);
+                };
+                Button ok = Find<Button>(message, "OK");
+                taken = new[] { takes(ok), takes(Tree) };
+                ok.PerformClick();
+            });
+
+            Menu("fileMenu_EmbeddedRevisionLog_Click");
+
+            Assert.Equal(new[] { true, false }, taken);
+        }
+
+        [Fact]
         public void Open_WritesAnOrdinaryFileToATemporaryFileForTheDesktop_RemovedWhenTheWindowCloses()
         {
             Put(Root + "open-me.txt", "alpha");
