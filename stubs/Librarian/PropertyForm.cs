@@ -55,6 +55,7 @@ namespace Seagull.Librarian
         private void InitializeLayout(string name)
         {
             Text = name + " Properties";
+            _nameBox.Text = name;
             ClientSize = new Size(400, 320);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;

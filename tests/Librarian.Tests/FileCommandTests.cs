@@ -296,14 +296,15 @@ namespace Librarian.Tests
             {
                 foreach (ListViewItem item in Find<ListView>(properties, "propertyList").Items)
                     shown[item.Text] = item.SubItems[1].Text;
+                shown["name box"] = Find<TextBox>(properties, "nameBox").Text;
             };
 
             Click("okButton", read);
             Menu("fileMenu_Properties_Click");
-            Assert.Equal("2", shown["Revision"]);
+            Assert.Equal(new[] { "2", "h.txt" }, new[] { shown["Revision"], shown["name box"] });
             Click("okButton", read);
             Call(Form.HistoryPane, "historyMenu_Properties_Click", null, EventArgs.Empty);
-            Assert.Equal(new[] { "1", Root + "h.txt" }, new[] { shown["Revision"], shown["Path"] });
+            Assert.Equal(new[] { "1", Root + "h.txt", "h.txt" }, new[] { shown["Revision"], shown["Path"], shown["name box"] });
         }
     }
 }
