@@ -140,9 +140,9 @@ namespace Librarian
         }
 
         /// <summary>
-        /// Ignores null change sets. When more than 12 sets are waiting, suppression is lifted so
-        /// the queue gets drained instead of growing. SuppressUpdate takes the same lock, which the
-        /// current thread already holds and can re-enter.
+        /// Ignores null change sets. When more than 12 sets are waiting, an UpdateView is posted to
+        /// the UI thread so the queue gets drained instead of growing, unless updates are
+        /// suppressed then.
         /// </summary>
         private void EnqueueRefreshChanges(RefreshChanges changes)
         {
@@ -153,7 +153,7 @@ namespace Librarian
             {
                 _updateQueue.Enqueue(changes);
                 if (_updateQueue.Count > 12)
-                    SuppressUpdate(false);
+                    BeginInvoke(new DelegateVoid(UpdateView));
             }
         }
 
@@ -1493,7 +1493,7 @@ namespace Librarian
                 {
                     int currentPosition = addressComboBox.SelectionStart;
                     addressComboBox.Text = addressComboBox.Text.Remove(addressComboBox.SelectionStart, addressComboBox.SelectionLength);
-                    addressComboBox.Text = addressComboBox.Text.Insert(addressComboBox.SelectionStart, clipboardText);
+                    addressComboBox.Text = addressComboBox.Text.Insert(currentPosition, clipboardText);
                     addressComboBox.SelectionStart = currentPosition + clipboardText.Length;
                 }
             }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AxXtremeReportControl;
 using Seagull.Librarian.Core;
@@ -121,6 +122,20 @@ namespace Librarian.Tests
                     release.Set();
                     form.SuppressUpdate(false);
                 }
+
+                // More than twelve polled change sets wait while updates are suppressed, and reach
+                // the panes once updates are released.
+                form.SuppressUpdate(true);
+                Vault.MakeDirectory("vault://Flooded");
+                List<RefreshChanges> polled = Enumerable.Range(0, 13).Select(i => form.DataManager.FullRefresh()).ToList();
+                MethodInfo refreshed = typeof(VaultManagerForm).GetMethod("_dataManager_Refreshed", BindingFlags.NonPublic | BindingFlags.Instance);
+                Task flood = Task.Run(() => polled.ForEach(changes => refreshed.Invoke(form, new object[] { form.DataManager, changes, null })));
+                ProgramFixture.WaitFor(() => flood.IsCompleted);
+                flood.Wait();
+                ProgramFixture.DoEvents(200);
+                Assert.DoesNotContain("vault://Flooded", Ui.Folders(form));
+                form.SuppressUpdate(false);
+                Assert.Contains("vault://Flooded", Ui.Folders(form));
             });
         }
     }
