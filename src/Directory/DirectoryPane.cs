@@ -1071,9 +1071,10 @@ namespace Librarian.Directory
                 {
                     return;
                 }
-                // For a new folder the path must not exist in the vault yet; for a rename it must
-                // exist. Either mismatch quits without starting an edit.
-                if (isNewDirectory == Vault.Exists(directoryNode.Name))
+                // With no folder there is nothing to edit. For a new folder the path must not exist
+                // in the vault yet; for a rename it must exist. Either mismatch quits without
+                // starting an edit.
+                if (directoryNode == null || isNewDirectory == Vault.Exists(directoryNode.Name))
                 {
                     return;
                 }

@@ -1246,6 +1246,8 @@ namespace Librarian.Files
 		{
 			if (VaultManagerForm.Instance.IsExpiredTrial)
 			{ return; }
+			if (fileReportControl.SelectedRows.Count == 0)
+			{ return; }
 
 			var guiHide = ScopedSecurityContext.UISuppression.GUIErrorsDisabled;
 			using (var scope = new ScopedSecurityContext(guiHide))

@@ -164,6 +164,10 @@ namespace Librarian.Tests
                 try
                 {
                     AxReportControl list = FileList(form);
+                    // With no row selected, F2 has nothing to rename.
+                    foreach (ReportRow unselected in list.Rows)
+                        unselected.Selected = false;
+                    Assert.Null(Rename(form, list));
                     ReportRow row = list.Rows.ElementAt(1);
                     row.Selected = true;
 

@@ -121,6 +121,9 @@ namespace Librarian.Tests
                 Ui.Put("vault://Old/a.btw", "a");
                 Vault.MakeDirectory("vault://Target");
                 Ui.Refresh(form, () => Ui.Folders(form).Contains("vault://Target"));
+                // With no folder selected, F2 has nothing to rename.
+                Ui.Field<TreeView>(form.DirectoryPane, "directoryTreeView").SelectedNode = null;
+                form.DirectoryPane.RenameSelectedDirectory(false);
                 Assert.True(form.DirectoryPane.SelectDirectory("vault://Old"));
                 form.DirectoryPane.RenameSelectedDirectory(false);
                 Ui.EditLabel(form, "New");
