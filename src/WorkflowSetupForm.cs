@@ -1564,14 +1564,17 @@ namespace Librarian
             // Clears the remembered line so DragOver doesn't erase one left from an earlier drag.
             _insertLine = Rectangle.Empty;
             _draggedItem = e.Item as ListViewItem;
-            // DoDragDrop returns only after the drop completes or is cancelled.
+            // DoDragDrop returns only after the drop completes or is cancelled, and the item is
+            // forgotten then.
             fileStatesListView.DoDragDrop(e.Item, DragDropEffects.Move);
+            _draggedItem = null;
         }
 
         private void fileStatesListView_DragEnter(object sender, DragEventArgs e)
         {
-            // Accepts whatever effect the source offers; ItemDrag offers only Move.
-            e.Effect = e.AllowedEffect;
+            // Accepts only the list's own items, with the effect ItemDrag offers: Move. Anything
+            // dragged in from outside is refused.
+            e.Effect = _draggedItem != null ? e.AllowedEffect : DragDropEffects.None;
         }
 
         private Rectangle _insertLine = Rectangle.Empty;
@@ -1620,7 +1623,7 @@ namespace Librarian
                         Graphics.FromHwnd(
                             fileStatesListView.Handle);
 
-                    g.DrawLine(new Pen(Color.White), 
+                    g.DrawLine(Pens.White, 
                                 _insertLine.Left,
                                 _insertLine.Top,
                                 _insertLine.Right,
@@ -1628,11 +1631,12 @@ namespace Librarian
 
                     _insertLine = lineRect;
 
-                    g.DrawLine(new Pen(Color.Red), 
+                    g.DrawLine(Pens.Red, 
                                 _insertLine.Left,
                                 _insertLine.Top,
                                 _insertLine.Right,
                                 _insertLine.Bottom);
+                    g.Dispose();
                 }
             }
         }
@@ -1738,11 +1742,12 @@ namespace Librarian
                     Graphics.FromHwnd(
                         fileStatesListView.Handle);
 
-                g.DrawLine(new Pen(Color.White),
+                g.DrawLine(Pens.White,
                             _insertLine.Left,
                             _insertLine.Top,
                             _insertLine.Right,
                             _insertLine.Bottom);
+                g.Dispose();
             }
         }
 
@@ -1754,11 +1759,12 @@ namespace Librarian
                     Graphics.FromHwnd(
                         fileStatesListView.Handle);
 
-                g.DrawLine(new Pen(Color.White),
+                g.DrawLine(Pens.White,
                             _insertLine.Left,
                             _insertLine.Top,
                             _insertLine.Right,
                             _insertLine.Bottom);
+                g.Dispose();
 
                 _insertLine = Rectangle.Empty;
             }

@@ -98,6 +98,7 @@ namespace Librarian.Tests
         public void WorkflowBuiltInWorkflowSetup_ReachesTheVault_AndExportsAndImportsBackEqual()
         {
             Open();
+            DragEventArgs outside = new DragEventArgs(new DataObject("from outside"), 1, 0, 0, DragDropEffects.All, DragDropEffects.None);
             ProgramFixture.Answer<CustomMessageForm>(message => Find<Button>(message, "okButton").PerformClick());
             ProgramFixture.Answer<WorkflowSetupForm>(dialog =>
             {
@@ -115,12 +116,15 @@ namespace Librarian.Tests
                 CheckItem(dialog, "allowablePreviousStatesListView", "Draft", false);
                 SelectState(dialog, "Review");
                 CheckItem(dialog, "allowableSubsequentStatesListView", "Draft", false);
+                typeof(Control).GetMethod("OnDragEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Find<ListView>(dialog, "fileStatesListView"), new object[] { outside });
 
                 ChooseFile(Local, "workflow");
                 Find<Button>(dialog, "exportButton").PerformClick();
                 Find<Button>(dialog, "okButton").PerformClick();
             });
             Ui.Invoke(Form.FilesPane, "fileMenu_ChangeState_Click");
+            // Something dragged in from outside the list of states is refused.
+            Assert.Equal(DragDropEffects.None, outside.Effect);
 
             string[] built = Describe(Form.WorkflowInterface.GetStates());
             Assert.Equal(new[]
