@@ -128,6 +128,7 @@ namespace Librarian
                 // Written without a range check; Load replaces an out-of-range interval with the
                 // default on the next read.
                 RegistryUtility.SaveInt(registryKey, DataPollingIntervalKeyName, _dataPollingInterval);
+                registryKey.Close();
             }
         }
     }

@@ -126,6 +126,8 @@ namespace Librarian
 		public void Start(params object[] args)
 		{
 			_args = args;
+			_exception = null;
+			_cancelled = false;
 
 			// A negative delay means no progress dialog at all.
 			if(_progressFormDelay >= 0)
@@ -206,6 +208,8 @@ namespace Librarian
 				_progressForm.Close();
 				_progressForm = null;
 			}
+			if(_timer != null)
+				_timer.Dispose();
 				
 			// TaskCompleted also gets the exception, which is null on success.
 			if(_exception != null && _showExceptionMessage)
