@@ -1117,7 +1117,9 @@ namespace Librarian.Directory
                 case Keys.Apps:
                     Point location = new Point();
                     // The Apps key opens the context menu at the bottom-right corner of the
-                    // selected node.
+                    // selected node, and does nothing with no node selected.
+                    if (directoryTreeView.SelectedNode == null)
+                        break;
                     location.X = directoryTreeView.SelectedNode.Bounds.Location.X + directoryTreeView.SelectedNode.Bounds.Width;
                     location.Y = (directoryTreeView.SelectedNode.Bounds.Location.Y + directoryTreeView.SelectedNode.Bounds.Height);
                     directoryMenu.Show(sender as Control, location);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Principal;
 using System.Windows.Forms;
 using Seagull.Librarian;
@@ -121,9 +122,11 @@ namespace Librarian.Tests
                 Ui.Put("vault://Old/a.btw", "a");
                 Vault.MakeDirectory("vault://Target");
                 Ui.Refresh(form, () => Ui.Folders(form).Contains("vault://Target"));
-                // With no folder selected, F2 has nothing to rename.
-                Ui.Field<TreeView>(form.DirectoryPane, "directoryTreeView").SelectedNode = null;
-                form.DirectoryPane.RenameSelectedDirectory(false);
+                // With no folder selected, F2 has nothing to rename and the Apps key no menu to open.
+                TreeView tree = Ui.Field<TreeView>(form.DirectoryPane, "directoryTreeView");
+                tree.SelectedNode = null;
+                foreach (Keys key in new[] { Keys.F2, Keys.Apps })
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new KeyEventArgs(key) });
                 Assert.True(form.DirectoryPane.SelectDirectory("vault://Old"));
                 form.DirectoryPane.RenameSelectedDirectory(false);
                 Ui.EditLabel(form, "New");
