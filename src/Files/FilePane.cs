@@ -1096,7 +1096,9 @@ namespace Librarian.Files
 			if (!security.HasPermissions(null, 0, SecurityPermission.None, null, perms))
 			{ return VaultManagerForm.ShowPermissionsError(); }
 			var extension = Path.GetExtension(vaultItem.Name);
-			// DefaultExt is stored without its leading dot: "label.btw" gives "btw".
+			// DefaultExt is stored without its leading dot: "label.btw" gives "btw". A name with
+			// no extension clears the one an earlier file left.
+			_fileDialog.DefaultExt = string.Empty;
 			if (!string.IsNullOrEmpty(extension))
 			{
 				if (extension.StartsWith("."))

@@ -28,6 +28,7 @@ namespace Librarian.Tests
         public void GetOneFile_WritesItToTheFileChosen()
         {
             Put(Root + "a.txt", "alpha");
+            Put(Root + "README", "read me");
             Open();
             SelectFiles(Root, "a.txt");
             ChooseFile(Local, "copy.txt");
@@ -35,6 +36,11 @@ namespace Librarian.Tests
             Menu("fileMenu_GetFile_Click");
 
             Assert.Equal("alpha", File.ReadAllText(Path.Combine(Local, "copy.txt")));
+            // A name with no extension is kept as it is, whatever file was got before.
+            SelectFiles(Root, "README");
+            ChooseFile(Local);
+            Menu("fileMenu_GetFile_Click");
+            Assert.Equal("read me", File.ReadAllText(Path.Combine(Local, "README")));
         }
 
         [Fact]
