@@ -349,9 +349,9 @@ namespace Librarian.Directory
         private String GetNewFolderName(TreeNode parent)
         {
             // Tries the plain name, then the numbered format with 1, 2 and so on. It returns the
-            // first candidate that no sibling's text matches, ignoring case. Example: if the plain
-            // name and number 1 are taken, number 2 is returned. The loop ends because a folder
-            // has finitely many children.
+            // first candidate that no sibling's text matches, ignoring case, and that no item in
+            // the vault holds. Example: if the plain name and number 1 are taken, number 2 is
+            // returned. The loop ends because a folder has finitely many children.
             String baseCandidate;
             int counter = 0;
             while (true)
@@ -373,6 +373,8 @@ namespace Librarian.Directory
                         inUse = true;
                     }
                 }
+                // A deleted folder, hidden from the tree, still holds its name in the vault.
+                inUse = inUse || Vault.Exists(VaultPath.Combine(parent.Name, baseCandidate));
 
                 if (!inUse)
                 {
@@ -1894,7 +1896,7 @@ namespace Librarian.Directory
             var destinationDir = destination + "/";
 
             // Short circuit outright use to paste folder into itself
-            if ((sourceDir.Length < destinationDir.Length && sourceDir == destinationDir.Substring(0, sourceDir.Length)) ||
+            if ((sourceDir.Length <= destinationDir.Length && sourceDir == destinationDir.Substring(0, sourceDir.Length)) ||
                 (destinationDir.Length < sourceDir.Length && destinationDir == sourceDir.Substring(0, destinationDir.Length)))
             {
                 ClearCutItemStatus(source);

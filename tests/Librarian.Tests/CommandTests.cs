@@ -272,8 +272,13 @@ namespace Librarian.Tests
             SelectNode(Root + "B/A/Sub");
             Form.DirectoryPane.editMenu_Paste_Click(null, EventArgs.Empty);
             DoEvents(500);
+            // Nor into itself, as Ctrl+V does with the cut folder still selected.
+            SelectNode(Root + "B");
+            Form.DirectoryPane.editMenu_Cut_Click(null, EventArgs.Empty);
+            Form.DirectoryPane.editMenu_Paste_Click(null, EventArgs.Empty);
+            DoEvents(500);
 
-            Assert.Equal(new[] { false, true, false }, new[] { Vault.Exists(Root + "A"), Vault.Exists(Root + "B"), Vault.Exists(Root + "B/A/Sub/B") });
+            Assert.Equal(new[] { false, true, false, false }, new[] { Vault.Exists(Root + "A"), Vault.Exists(Root + "B"), Vault.Exists(Root + "B/A/Sub/B"), Vault.Exists(Root + "B/B") });
         }
 
         [Fact]

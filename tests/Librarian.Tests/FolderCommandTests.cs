@@ -61,9 +61,12 @@ namespace Librarian.Tests
         public void NewFolder_TakesANumberedNameWhenTheNameIsTaken()
         {
             Vault.MakeDirectory(Root + Properties.Resources.newFolderName);
+            // A deleted folder, hidden from the tree, holds its name too.
+            Vault.MakeDirectory(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 1));
+            Vault.Delete(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 1));
             Open();
             Call(Form.DirectoryPane, "directoryMenu_CreateDirectory_Click", null, EventArgs.Empty);
-            TreeNode node = Form.DirectoryPane.CurrentSelected.Nodes.Find(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 1), false)[0];
+            TreeNode node = Form.DirectoryPane.CurrentSelected.Nodes.Find(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 2), false)[0];
 
             Call(Form.DirectoryPane, "directoryTreeView_AfterLabelEdit", Tree, new NodeLabelEditEventArgs(node, null));
 
