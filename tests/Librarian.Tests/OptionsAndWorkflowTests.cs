@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxXtremeReportControl;
 using Seagull.Librarian;
@@ -116,7 +115,7 @@ namespace Librarian.Tests
                 CheckItem(dialog, "allowablePreviousStatesListView", "Draft", false);
                 SelectState(dialog, "Review");
                 CheckItem(dialog, "allowableSubsequentStatesListView", "Draft", false);
-                typeof(Control).GetMethod("OnDragEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Find<ListView>(dialog, "fileStatesListView"), new object[] { outside });
+                Call(Find<ListView>(dialog, "fileStatesListView"), "OnDragEnter", outside);
 
                 ChooseFile(Local, "workflow");
                 Find<Button>(dialog, "exportButton").PerformClick();
@@ -344,7 +343,7 @@ namespace Librarian.Tests
             Control items = Ui.Field<Control>(Find<ListView>(dialog, "fileStatesListView"), "item_control");
             TextBox edit = Ui.Field<TextBox>(items, "edit_text_box");
             edit.Text = name;
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(edit, new object[] { new KeyEventArgs(Keys.Enter) });
+            Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Enter));
             SelectState(dialog, name);
         }
 
