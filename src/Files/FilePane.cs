@@ -165,8 +165,7 @@ namespace Librarian.Files
 				var items = new List<VaultItem>();
 				foreach (string s in _reportHelper.Selection)
 				{
-					var v = DataManager.GetVaultItem(s);
-					items.Add(v);
+					items.Add(DataManager.GetVaultItem(s));
 				}
 
 				return items;
@@ -184,42 +183,42 @@ namespace Librarian.Files
 		public void InitializeView()
 		{
 			_columnName = fileReportControl.Columns.Add(
-					(int)ColumnIndex.Name,
+					ColumnIndex.Name,
 					Resources._Name,
 					30,
 					true);
 			_columnRevision = fileReportControl.Columns.Add(
-					(int)ColumnIndex.Revision,
+					ColumnIndex.Revision,
 					Resources._Revsion,
 					15,
 					true);
 			_columnSize = fileReportControl.Columns.Add(
-					(int)ColumnIndex.Size,
+					ColumnIndex.Size,
 					Resources._Size,
 					15,
 					true);
 			_columnState = fileReportControl.Columns.Add(
-					(int)ColumnIndex.State,
+					ColumnIndex.State,
 					Resources._State,
 					30,
 					true);
 			_columnModified = fileReportControl.Columns.Add(
-					(int)ColumnIndex.Modified,
+					ColumnIndex.Modified,
 					Resources._LastModified,
 					25,
 					true);
 			_columnModifiedBy = fileReportControl.Columns.Add(
-					(int)ColumnIndex.ModifiedBy,
+					ColumnIndex.ModifiedBy,
 					Resources._LastModifiedBy,
 					25,
 					true);
 			_columnComputer = fileReportControl.Columns.Add(
-					(int)ColumnIndex.Computer,
+					ColumnIndex.Computer,
 					Resources._Computer,
 					10,
 					true);
 			_columnComment = fileReportControl.Columns.Add(
-					(int)ColumnIndex.Comment,
+					ColumnIndex.Comment,
 					Resources._Comment,
 					100,
 					true);
@@ -401,17 +400,16 @@ namespace Librarian.Files
 
 		public void UpdateFile(VaultItem item)
 		{
-			var row = _reportHelper.FindRecord(item.Path);
-			if (row != null)
+			var record = _reportHelper.FindRecord(item.Path);
+			if (record != null)
 			{
-				UpdateRecord(row, item);
+				UpdateRecord(record, item);
 				return;
 			}
 
-			row = _reportHelper.AddRecord(item.Path);
+			record = _reportHelper.AddRecord(item.Path);
 
-			var text = item.Name;
-			var recordItem = row.AddItem(text);
+			var recordItem = record.AddItem(item.Name);
 
 			if (item.Locked)
 			{
@@ -429,25 +427,25 @@ namespace Librarian.Files
 			// Every record gets exactly eight items in ColumnIndex order, including hidden
 			// columns. Hidden columns receive placeholders (0, empty string, DateTime.MinValue),
 			// so record[ColumnIndex.X] stays valid everywhere.
-			row.AddItem(_columnRevision.Visible ? item.Revision : 0);
+			record.AddItem(_columnRevision.Visible ? item.Revision : 0);
 			if (_columnSize.Visible)
 			{
 				// The cell shows human-readable text but sorts by the raw byte count held in
 				// SortPriority, so sizes order numerically rather than by their text.
-				var sizeItem = row.AddItem(Utility.ToHumanReadableBytes(item.Size));
+				var sizeItem = record.AddItem(Utility.ToHumanReadableBytes(item.Size));
 				sizeItem.SortPriority = item.Size;
 			}
 			else
 			{
-				row.AddItem(0);
+				record.AddItem(0);
 			}
-			row.AddItem(_columnState.Visible ? item.State : string.Empty);
-			row.AddItem(_columnModified.Visible ? item.ModifiedTime : DateTime.MinValue);
-			row.AddItem(_columnModifiedBy.Visible ? VaultManagerForm.GetUserNameFormat(item) : string.Empty);
-			row.AddItem(_columnComputer.Visible ? item.Computer : string.Empty);
-			row.AddItem(_columnComment.Visible ? item.Comment : string.Empty);
+			record.AddItem(_columnState.Visible ? item.State : string.Empty);
+			record.AddItem(_columnModified.Visible ? item.ModifiedTime : DateTime.MinValue);
+			record.AddItem(_columnModifiedBy.Visible ? VaultManagerForm.GetUserNameFormat(item) : string.Empty);
+			record.AddItem(_columnComputer.Visible ? item.Computer : string.Empty);
+			record.AddItem(_columnComment.Visible ? item.Comment : string.Empty);
 
-			_reportHelper.RecordChanged(row);
+			_reportHelper.RecordChanged(record);
 		}
 
 		private void UpdateRecord(VaultItem item)
@@ -457,9 +455,7 @@ namespace Librarian.Files
 				return;
 			}
 
-			var record = _reportHelper.FindRecord(item.Path);
-
-			UpdateRecord(record, item);
+			UpdateRecord(_reportHelper.FindRecord(item.Path), item);
 		}
 
 		/// <summary>
@@ -468,27 +464,27 @@ namespace Librarian.Files
 		/// </summary>
 		private void UpdateRecord(ReportRecord record, VaultItem item)
 		{
-			UpdateItemValue(record[(int)ColumnIndex.Name], item.Name);
+			UpdateItemValue(record[ColumnIndex.Name], item.Name);
 			if (_columnState.Visible)
-			{ UpdateItemValue(record[(int)ColumnIndex.State], item.State); }
+			{ UpdateItemValue(record[ColumnIndex.State], item.State); }
 			if (_columnComment.Visible)
-			{ UpdateItemValue(record[(int)ColumnIndex.Comment], item.Comment); }
+			{ UpdateItemValue(record[ColumnIndex.Comment], item.Comment); }
 			if (_columnRevision.Visible)
-			{ UpdateItemValue(record[(int)ColumnIndex.Revision], item.Revision); }
+			{ UpdateItemValue(record[ColumnIndex.Revision], item.Revision); }
 			if (_columnModified.Visible)
-			{ UpdateItemValue(record[(int)ColumnIndex.Modified], item.ModifiedTime); }
+			{ UpdateItemValue(record[ColumnIndex.Modified], item.ModifiedTime); }
 			if (_columnModifiedBy.Visible)
-			{ UpdateItemValue(record[(int)ColumnIndex.ModifiedBy], VaultManagerForm.GetUserNameFormat(item)); }
+			{ UpdateItemValue(record[ColumnIndex.ModifiedBy], VaultManagerForm.GetUserNameFormat(item)); }
 			if (_columnComputer.Visible)
-			{ UpdateItemValue(record[(int)ColumnIndex.Computer], item.Computer); }
+			{ UpdateItemValue(record[ColumnIndex.Computer], item.Computer); }
 			if (_columnSize.Visible)
 			{
-				var sizeItem = record[(int)ColumnIndex.Size];
+				var sizeItem = record[ColumnIndex.Size];
 				if (UpdateItemValue(sizeItem, Utility.ToHumanReadableBytes(item.Size)))
 				{ sizeItem.SortPriority = item.Size; }
 			}
 
-			var nameItem = record[(int)ColumnIndex.Name];
+			var nameItem = record[ColumnIndex.Name];
 
 			// See if item is cut item
 			bool isCutFile = IsCutFile(item);
@@ -838,8 +834,7 @@ namespace Librarian.Files
 						i.Enabled = false;
 					}
 
-					string vaultDir = _currentDirectory;
-					if (security.HasPermissions(vaultDir, FileSystemPermission.SynchronizeChangeAccessControlPermissions, SecurityPermission.None, null, null, null, true))
+					if (security.HasPermissions(_currentDirectory, FileSystemPermission.SynchronizeChangeAccessControlPermissions, SecurityPermission.None, null, null, null, true))
 					{
 						if (!Vault.Get(_currentDirectory, VaultItem.Property.Deleted).IsDeleted)
 						{
@@ -901,7 +896,7 @@ namespace Librarian.Files
 				// isDeletedSelection is true when any single one is deleted.
 				bool isLockedSelection = !selected.Exists(i => !i.Locked);
 				bool isBtwSelection = !selected.Exists(i => !StringUtility.EqualInvariantCultureIgnoreCase(Path.GetExtension(i.Path), ".btw"));
-				bool isChangeStateSelection = potential.Contains(SecurityPermission.ArbitraryMove) && ((queries[0].allowed & FilePermissions.Rename) != 0);
+				bool canAddToCurrentDirectory = potential.Contains(SecurityPermission.ArbitraryMove) && ((queries[0].allowed & FilePermissions.Rename) != 0);
 				bool deletedCurrentDirectory = Vault.Get(_currentDirectory, VaultItem.Property.Deleted).IsDeleted;
 				bool canChangeState = Actions.ShowChangeFileStateMenuItem(selected);
 
@@ -909,7 +904,7 @@ namespace Librarian.Files
 				fileMenu_GetFile.Enabled = isDeletedSelection ? false : canOpenFiles;
 				fileMenu_CheckOut.Enabled = isDeletedSelection || isLockedSelection ? false : canCheckOutFiles;
 				fileMenu_CheckIn.Enabled = isLockedSelection && !isDeletedSelection ? canCheckOutFiles : false;
-				fileMenu_Add.Enabled = isChangeStateSelection && !deletedCurrentDirectory;
+				fileMenu_Add.Enabled = canAddToCurrentDirectory && !deletedCurrentDirectory;
 				toolStripSeparator1.Enabled = (fileMenu_Open.Enabled || fileMenu_GetFile.Enabled || fileMenu_Add.Enabled || fileMenu_CheckOut.Enabled || fileMenu_CheckIn.Enabled);
 				fileMenu_UndoCheckOut.Enabled = isLockedSelection && !isDeletedSelection ? canCheckOutFiles : false;
 				toolStripSeparator2.Enabled = fileMenu_UndoCheckOut.Enabled;
@@ -917,7 +912,7 @@ namespace Librarian.Files
 				toolStripSeparator3.Enabled = (fileMenu_ChangeState.Enabled);
 				editMenu_Cut.Enabled = isDeletedSelection ? false : canArbitraryMove;
 				editMenu_Copy.Enabled = isDeletedSelection ? false : canOpenFiles;
-				editMenu_Paste.Enabled = canPaste && isChangeStateSelection && !deletedCurrentDirectory;
+				editMenu_Paste.Enabled = canPaste && canAddToCurrentDirectory && !deletedCurrentDirectory;
 				editMenu_SelectAll_Seperator.Enabled = (editMenu_Cut.Enabled || editMenu_Copy.Enabled || editMenu_Paste.Enabled);
 				fileMenu_Delete.Enabled = isDeletedSelection ? false : canArbitraryMove;
 				fileMenu_Rename.Enabled = (fileMenu_Delete.Enabled);
@@ -1046,8 +1041,8 @@ namespace Librarian.Files
 				bool okOverwriteAll = false;
 				foreach (var vi in files)
 				{
-					var lf = Path.Combine(selectedDirectory, vi.Name);
-					if (File.Exists(lf) && (!okOverwriteAll))
+					var localFile = Path.Combine(selectedDirectory, vi.Name);
+					if (File.Exists(localFile) && (!okOverwriteAll))
 					{
 						string title = Resources.fileAlreadyExistsTitle;
 						string content = string.Format(Resources.overwritePromptMessage, vi.Name);
@@ -1087,8 +1082,7 @@ namespace Librarian.Files
 
 		private bool GetFile(VaultItem vaultItem, bool checkOutMode)
 		{
-			RepositoryClientSupport rcs = new RepositoryClientSupport();
-			var state = rcs.GetCurrentState(vaultItem.Path);
+			var state = new RepositoryClientSupport().GetCurrentState(vaultItem.Path);
 			var perms = new List<SecurityPermission> { SecurityPermission.List };
 			if (!Support.IsStatePublished(state))
 				perms.Add(SecurityPermission.ChangeOwner);
@@ -1135,8 +1129,7 @@ namespace Librarian.Files
 				{
 					_fileDialog.SaveViewSettings("Librarian Files");
 					_fileDialog.SavePathSettings("Librarian Files");
-					var selectedFile = _fileDialog.FileName;
-					Vault.Get(vaultItem.Path, selectedFile);
+					Vault.Get(vaultItem.Path, _fileDialog.FileName);
 					return true;
 				}
 			}
@@ -1251,13 +1244,12 @@ namespace Librarian.Files
 			if (fileReportControl.SelectedRows.Count == 0)
 			{ return; }
 
-			var guiHide = ScopedSecurityContext.UISuppression.GUIErrorsDisabled;
-			using (var scope = new ScopedSecurityContext(guiHide))
+			using (var scope = new ScopedSecurityContext(ScopedSecurityContext.UISuppression.GUIErrorsDisabled))
 			{
 				// Rename always works on the first selected row. F2 reaches this without the
 				// menu's enable check, so permission and lock are re-checked here.
-				var row = fileReportControl.SelectedRows.Row[0].Record[(int)ColumnIndex.Name];
-				bool potential = VaultSecurityContext.Instance.HasPermissions(row.Record.Tag as string, FileSystemPermission.SynchronizeChangeAccessControlPermissions, SecurityPermission.None, null, null, null, false);
+				var nameItem = fileReportControl.SelectedRows.Row[0].Record[ColumnIndex.Name];
+				bool potential = VaultSecurityContext.Instance.HasPermissions(nameItem.Record.Tag as string, FileSystemPermission.SynchronizeChangeAccessControlPermissions, SecurityPermission.None, null, null, null, false);
 				potential = potential && SecurityManager.Instance.HasPotentialPermission(SecurityPermission.ArbitraryMove);
 				if (!potential)
 				{
@@ -1265,7 +1257,7 @@ namespace Librarian.Files
 					return;
 				}
 
-				var item = DataManager.GetVaultItem(row.Record.Tag as string);
+				var item = DataManager.GetVaultItem(nameItem.Record.Tag as string);
 
 				if (SupportApp.IsFileLocked(item))
 				{
@@ -1273,10 +1265,10 @@ namespace Librarian.Files
 					Support.ShowMessage(lockMessage, MessageBoxIcon.Stop);
 					return;
 				}
-				row.Editable = true;
-				row.Focusable = true;
-				row.CreateEditOptions();
-				row.EditOptions.SelectTextOnEdit = true;
+				nameItem.Editable = true;
+				nameItem.Focusable = true;
+				nameItem.CreateEditOptions();
+				nameItem.EditOptions.SelectTextOnEdit = true;
 				_renamedItem = item;
 				fileReportControl.EditItem(fileReportControl.SelectedRows.Row[0], _columnName);
 				// This suppression must be released on every path out of the edit. EditCanceled
@@ -1477,13 +1469,13 @@ namespace Librarian.Files
 							{
 								var vaultPath = f.Path;
 								var selectedName = Path.GetFileName(vaultPath).ToLowerInvariant();
-								foreach (var variableEntry in selectedFiles)
+								foreach (var localFile in selectedFiles)
 								{
-									if (StringUtility.EqualInvariantCultureIgnoreCase(Path.GetFileName(variableEntry), selectedName))
+									if (StringUtility.EqualInvariantCultureIgnoreCase(Path.GetFileName(localFile), selectedName))
 									{
-										if (File.Exists(variableEntry))
+										if (File.Exists(localFile))
 										{
-											validFiles[vaultPath] = variableEntry;
+											validFiles[vaultPath] = localFile;
 											break;
 										}
 									}
@@ -1504,14 +1496,12 @@ namespace Librarian.Files
 
 		private void fileMenu_Undelete_Click(object sender, EventArgs e)
 		{
-			var selection = CurrentSelection;
-			UndeleteFiles(selection);
+			UndeleteFiles(CurrentSelection);
 		}
 
 		private void fileMenu_AddComment_Click(object sender, EventArgs e)
 		{
-			var selection = CurrentSelection;
-			VaultActions.AddComment(selection);
+			VaultActions.AddComment(CurrentSelection);
 			VaultManagerForm.Instance.HistoryPane.RefreshView();
 		}
 
@@ -1537,11 +1527,11 @@ namespace Librarian.Files
 			{ return; }
 
 			// Each item's published flag is read from the item if present, otherwise fetched from
-			// the vault. Which revision is opened depends on ChangeOwner (hasPublished) and List
-			// (hasUnpublished).
-			bool hasPublished = VaultManagerForm.HasPotentialPermission(SecurityPermission.ChangeOwner);
-			bool hasUnpublished = VaultManagerForm.HasPotentialPermission(SecurityPermission.List);
-			var toOpenPublished = new List<VaultItem>();
+			// the vault. Which revision is opened depends on ChangeOwner (canOpenUnpublished) and
+			// List (canOpenPublished).
+			bool canOpenUnpublished = VaultManagerForm.HasPotentialPermission(SecurityPermission.ChangeOwner);
+			bool canOpenPublished = VaultManagerForm.HasPotentialPermission(SecurityPermission.List);
+			var toOpenLatest = new List<VaultItem>();
 			var toOpen = new List<VaultItem>();
 			var pendLatest = new List<string>();
 			PublishedStates publishedState = PublishedStates.None;
@@ -1558,8 +1548,7 @@ namespace Librarian.Files
 						{ isPublished = item.IsPublished; }
 						else
 						{
-							var itemProps = Vault.Get(item.Path, VaultItem.Property.IsPublished);
-							isPublished = itemProps.IsPublished;
+							isPublished = Vault.Get(item.Path, VaultItem.Property.IsPublished).IsPublished;
 						}
 
 						PublishedStates itemState = isPublished ? PublishedStates.Published : PublishedStates.Unpublished;
@@ -1567,7 +1556,7 @@ namespace Librarian.Files
 						if (!isPublished)
 						{
 							// Peek to see if we can open a better revision
-							if (hasUnpublished || !hasPublished)
+							if (canOpenPublished || !canOpenUnpublished)
 							{
 								try
 								{
@@ -1582,7 +1571,7 @@ namespace Librarian.Files
 											if (peekItem.Revision < item.Revision)
 											{
 												itemToOpen = peekItem;
-												if (hasPublished)
+												if (canOpenUnpublished)
 												{
 													// If there is better
 													pendLatest.Add(item.Path);
@@ -1606,7 +1595,7 @@ namespace Librarian.Files
 
 						// Accumulate
 						publishedState |= itemState;
-						toOpenPublished.Add(item);
+						toOpenLatest.Add(item);
 						toOpen.Add(itemToOpen);
 					}
 				}
@@ -1614,10 +1603,10 @@ namespace Librarian.Files
 				// With ChangeOwner, the default is the items as selected. The dialog's
 				// OpenPublished switches to the peeked revisions, and OpenLatestRevision keeps the
 				// default. Cancelling the dialog opens nothing.
-				var choices = hasPublished ? toOpenPublished : toOpen;
-				if (hasUnpublished)
+				var choices = canOpenUnpublished ? toOpenLatest : toOpen;
+				if (canOpenPublished)
 				{
-					if (hasPublished)
+					if (canOpenUnpublished)
 					{
 						if (pendLatest.Count > 0)
 						{
@@ -1670,15 +1659,15 @@ namespace Librarian.Files
 				switch (publishedState)
 				{
 					case PublishedStates.Published:
-						ready = hasUnpublished;
+						ready = canOpenPublished;
 						break;
 
 					case PublishedStates.Unpublished:
-						ready = hasPublished;
+						ready = canOpenUnpublished;
 						break;
 
 					case PublishedStates.Both:
-						ready = hasUnpublished && hasPublished;
+						ready = canOpenPublished && canOpenUnpublished;
 						break;
 				}
 				if (ready)
@@ -1728,11 +1717,11 @@ namespace Librarian.Files
 							break;
 
 						case PublishedStates.Both:
-							var vp = VaultSecurityContext.Instance;
+							var security = VaultSecurityContext.Instance;
 							List<SecurityPermission> permissions = new List<SecurityPermission>();
 							permissions.Add(SecurityPermission.List);
 							permissions.Add(SecurityPermission.ChangeOwner);
-							vp.HasPermissions(null, 0, SecurityPermission.None, null, permissions);
+							security.HasPermissions(null, 0, SecurityPermission.None, null, permissions);
 							break;
 					}
 				}
@@ -1768,8 +1757,7 @@ namespace Librarian.Files
 						{ bytes = item.FileData; }
 						else
 						{
-							var recoveredFileData = Vault.Get(item.Path + "?" + item.Revision, VaultItem.Property.FileData);
-							bytes = recoveredFileData.FileData;
+							bytes = Vault.Get(item.Path + "?" + item.Revision, VaultItem.Property.FileData).FileData;
 						}
 						File.WriteAllBytes(recoveredFile, bytes);
 						Utility.OpenFile(recoveredFile, string.Empty);
@@ -1918,8 +1906,7 @@ namespace Librarian.Files
 				ReportRecord rec = _reportHelper.FindRecord(thisVaultItem.Path);
 				if (rec != null)
 				{
-					ReportRecordItem recordItem = rec[(int)ColumnIndex.Name];
-					recordItem.Icon = GetDimmedIconIndexForItem(thisVaultItem.Name);
+					rec[ColumnIndex.Name].Icon = GetDimmedIconIndexForItem(thisVaultItem.Name);
 					fileReportControl.UpdateRecord(rec, false);
 				}
 			}
