@@ -337,8 +337,7 @@ namespace Librarian.Directory
         /// <returns></returns>
         private bool HasSubdirectories(string directory)
         {
-            String[] subdirs = System.IO.Directory.GetDirectories(directory);
-            return subdirs.Length > 0;
+            return System.IO.Directory.GetDirectories(directory).Length > 0;
         }
 
         /// <summary>
@@ -704,8 +703,7 @@ namespace Librarian.Directory
 
                 var filenames = e.Data.GetData(DataFormats.FileDrop) as string[];
 
-                var destination = hitNode.Name;
-                VaultActions.PutFiles(destination, filenames, DirectoryPane_PutCompleted);
+                VaultActions.PutFiles(hitNode.Name, filenames, DirectoryPane_PutCompleted);
 
             }
             else if (DragTracker.Source == DragTracker.SourceType.DirectoryPane || DragTracker.Source == DragTracker.SourceType.FilesPane)
@@ -1422,8 +1420,7 @@ namespace Librarian.Directory
             // File menu item whose click closed the menu still needs it when that click ends.
             directoryMenu.PerformLayout();
 
-            ToolStripMenuItem button = sender as ToolStripMenuItem;
-            button.DropDownClosed -= toolStripMenuItem_DropDownClosed;
+            (sender as ToolStripMenuItem).DropDownClosed -= toolStripMenuItem_DropDownClosed;
         }
 
         /// <summary>
@@ -1698,7 +1695,7 @@ namespace Librarian.Directory
         /// equals the latest selection loads the files pane; the earlier ones find a different path
         /// and do nothing.
         /// </summary>
-        private void DoRefreshDelay(object state)
+        private void DoRefreshDelay(object selectedPath)
         {
             Thread.Sleep(200);
 
@@ -1707,7 +1704,7 @@ namespace Librarian.Directory
                 // The lock pairs with the write in AfterSelect on the UI thread. BeginInvoke hands
                 // the load back to the UI thread because the files pane is a control. The paths
                 // are compared case-insensitively.
-                if (StringUtility.EqualInvariantCultureIgnoreCase(_currentSelectedPath, state as String))
+                if (StringUtility.EqualInvariantCultureIgnoreCase(_currentSelectedPath, selectedPath as String))
                 {
                     BeginInvoke(new Action<string>(VaultManagerForm.Instance.FilesPane.SetCurrentDirectory), _currentSelectedPath);
                 }
