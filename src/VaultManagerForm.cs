@@ -487,44 +487,44 @@ namespace Librarian
             }
 
             DockingPaneGlobalSettings settings = new DockingPaneGlobalSettingsClass();
-            PropExchange ar = settings.CreatePropExchange();
-            ar.CreateAsXML(true, ViewSectionName);
+            PropExchange propExchange = settings.CreatePropExchange();
+            propExchange.CreateAsXML(true, ViewSectionName);
             // When the named view is not found, none of the settings below are applied. The fields
             // keep their current values and the menu checks further down reflect them.
-            if (ViewSettings.LoadViewProperties(viewName, ViewSectionName, ar))
+            if (ViewSettings.LoadViewProperties(viewName, ViewSectionName, propExchange))
             {
                 DockingPaneLayout layout = dockingPane.CreateLayout();
-                layout.DoPropExchange(ar);
+                layout.DoPropExchange(propExchange);
 
                 dockingPane.SetLayout(layout);
                 int showAddressBar = 1;
-                ar.ExchangeInt("AddressBar", ref showAddressBar, showAddressBar);
+                propExchange.ExchangeInt("AddressBar", ref showAddressBar, showAddressBar);
                 _showAddressBar = Convert.ToBoolean(showAddressBar);
                 addressStrip.Visible = _showAddressBar;
                 int addressBarPosition = 1;
-                ar.ExchangeInt("AddressBarPosition", ref addressBarPosition, addressBarPosition);
+                propExchange.ExchangeInt("AddressBarPosition", ref addressBarPosition, addressBarPosition);
                 // A stored position of 1 means the top panel. Any other value puts the address bar
                 // in the bottom panel.
                 addressStrip.Parent = addressBarPosition == 1 ? toolStripContainer1.TopToolStripPanel : toolStripContainer1.BottomToolStripPanel;
                 int showStatusBar = 0;
-                ar.ExchangeInt("StatusBar", ref showStatusBar, showStatusBar);
+                propExchange.ExchangeInt("StatusBar", ref showStatusBar, showStatusBar);
                 _showStatusBar = Convert.ToBoolean(showStatusBar);
                 statusStrip.Visible = _showStatusBar;
                 int showDeletedItems = 0;
-                ar.ExchangeInt("ShowDeletedItems", ref showDeletedItems, showDeletedItems);
+                propExchange.ExchangeInt("ShowDeletedItems", ref showDeletedItems, showDeletedItems);
                 ShowDeletedItems = Convert.ToBoolean(showDeletedItems);
                 int showInaccessibleItems = 0;
-                ar.ExchangeInt("ShowInaccessibleItems", ref showInaccessibleItems, showInaccessibleItems);
+                propExchange.ExchangeInt("ShowInaccessibleItems", ref showInaccessibleItems, showInaccessibleItems);
                 ShowInaccessibleItems = Convert.ToBoolean(showInaccessibleItems);
 
                 int formLeft = Left;
                 int formTop = Top;
                 int formWidth = Width;
                 int formHeight = Height;
-                ar.ExchangeInt("WindowLeft", ref formLeft, formLeft);
-                ar.ExchangeInt("WindowTop", ref formTop, formTop);
-                ar.ExchangeInt("WindowWidth", ref formWidth, formWidth);
-                ar.ExchangeInt("WindowHeight", ref formHeight, formHeight);
+                propExchange.ExchangeInt("WindowLeft", ref formLeft, formLeft);
+                propExchange.ExchangeInt("WindowTop", ref formTop, formTop);
+                propExchange.ExchangeInt("WindowWidth", ref formWidth, formWidth);
+                propExchange.ExchangeInt("WindowHeight", ref formHeight, formHeight);
                 // A stored 0 is treated as not set and keeps the centred size and position from
                 // the constructor.
                 if (formLeft != 0)
@@ -538,9 +538,9 @@ namespace Librarian
 
                 // The window state is applied after the bounds, so a maximised window still gets
                 // its normal-state bounds restored underneath it.
-                int numState = (int)WindowState;
-                ar.ExchangeInt("WindowState", ref numState, numState);
-                WindowState = (FormWindowState)numState;
+                int windowState = (int)WindowState;
+                propExchange.ExchangeInt("WindowState", ref windowState, windowState);
+                WindowState = (FormWindowState)windowState;
             }
 
             // don't split these settings between application/specified view-
@@ -568,23 +568,23 @@ namespace Librarian
         public void SaveView(string viewName)
         {
             DockingPaneGlobalSettings settings = new DockingPaneGlobalSettingsClass();
-            PropExchange ar = settings.CreatePropExchange();
-            ar.CreateAsXML(false, ViewSectionName);
+            PropExchange propExchange = settings.CreatePropExchange();
+            propExchange.CreateAsXML(false, ViewSectionName);
             DockingPaneLayout layout = dockingPane.CreateLayout();
             dockingPane.GetLayout(layout);
-            layout.DoPropExchange(ar);
+            layout.DoPropExchange(propExchange);
             int showAddressBar = _showAddressBar ? 1 : 0;
-            ar.ExchangeInt("AddressBar", ref showAddressBar, -1);
+            propExchange.ExchangeInt("AddressBar", ref showAddressBar, -1);
             int addressBarPosition = (addressStrip.Parent == toolStripContainer1.TopToolStripPanel) ? 1 : 0;
-            ar.ExchangeInt("AddressBarPosition", ref addressBarPosition, -1);
+            propExchange.ExchangeInt("AddressBarPosition", ref addressBarPosition, -1);
             int showStatusBar = _showStatusBar ? 1 : 0;
-            ar.ExchangeInt("StatusBar", ref showStatusBar, -1);
+            propExchange.ExchangeInt("StatusBar", ref showStatusBar, -1);
             int showDeletedItems = _showDeletedItems ? 1 : 0;
-            ar.ExchangeInt("ShowDeletedItems", ref showDeletedItems, -1);
+            propExchange.ExchangeInt("ShowDeletedItems", ref showDeletedItems, -1);
             int showInaccessibleItems = _showInaccessibleItems ? 1 : 0;
-            ar.ExchangeInt("ShowInaccessibleItems", ref showInaccessibleItems, -1);
-            int numState = (int)WindowState;
-            ar.ExchangeInt("WindowState", ref numState, -1);
+            propExchange.ExchangeInt("ShowInaccessibleItems", ref showInaccessibleItems, -1);
+            int windowState = (int)WindowState;
+            propExchange.ExchangeInt("WindowState", ref windowState, -1);
 
             int formLeft = Left;
             int formTop = Top;
@@ -599,12 +599,12 @@ namespace Librarian
                 formWidth = RestoreBounds.Width;
                 formHeight = RestoreBounds.Height;
             }
-            ar.ExchangeInt("WindowLeft", ref formLeft, -1);
-            ar.ExchangeInt("WindowTop", ref formTop, -1);
-            ar.ExchangeInt("WindowWidth", ref formWidth, -1);
-            ar.ExchangeInt("WindowHeight", ref formHeight, -1);
+            propExchange.ExchangeInt("WindowLeft", ref formLeft, -1);
+            propExchange.ExchangeInt("WindowTop", ref formTop, -1);
+            propExchange.ExchangeInt("WindowWidth", ref formWidth, -1);
+            propExchange.ExchangeInt("WindowHeight", ref formHeight, -1);
 
-            ViewSettings.SaveViewProperties(viewName, ViewSectionName, ar);
+            ViewSettings.SaveViewProperties(viewName, ViewSectionName, propExchange);
 
             _directoryPane.SaveView(viewName);
             _filePane.SaveView(viewName);
@@ -642,23 +642,23 @@ namespace Librarian
             int dockingPaneFilesWidth = Width - dockingPaneFolderWidth;
 
             // set up dock pane icons
-            dockingPane.Icons.AddBitmap(Properties.Resources.Folders.GetHbitmap().ToInt32(), 1, XTPImageState.xtpImageNormal, true);
-            dockingPane.Icons.AddBitmap(Properties.Resources.Files.GetHbitmap().ToInt32(), 2, XTPImageState.xtpImageNormal, true);
-            dockingPane.Icons.AddBitmap(Properties.Resources.FileHistory.GetHbitmap().ToInt32(), 3, XTPImageState.xtpImageNormal, true);
+            dockingPane.Icons.AddBitmap(Properties.Resources.Folders.GetHbitmap().ToInt32(), PaneID.Folders, XTPImageState.xtpImageNormal, true);
+            dockingPane.Icons.AddBitmap(Properties.Resources.Files.GetHbitmap().ToInt32(), PaneID.Files, XTPImageState.xtpImageNormal, true);
+            dockingPane.Icons.AddBitmap(Properties.Resources.FileHistory.GetHbitmap().ToInt32(), PaneID.FileHistory, XTPImageState.xtpImageNormal, true);
 
             //Create the panes
-            Pane pane1 = dockingPane.CreatePane(PaneID.Folders, dockingPaneFolderWidth, 150, DockingDirection.DockLeftOf, null);
-            pane1.Title = Properties.Resources.folderPaneTitle;
-            pane1.IconId = PaneID.Folders;
+            Pane folderDockPane = dockingPane.CreatePane(PaneID.Folders, dockingPaneFolderWidth, 150, DockingDirection.DockLeftOf, null);
+            folderDockPane.Title = Properties.Resources.folderPaneTitle;
+            folderDockPane.IconId = PaneID.Folders;
 
-            Pane pane2 = dockingPane.CreatePane(PaneID.Files, dockingPaneFilesWidth, 150, DockingDirection.DockRightOf, null);
-            pane2.Title = Properties.Resources.filePaneTitle;
-            pane2.IconId = PaneID.Files;
+            Pane fileDockPane = dockingPane.CreatePane(PaneID.Files, dockingPaneFilesWidth, 150, DockingDirection.DockRightOf, null);
+            fileDockPane.Title = Properties.Resources.filePaneTitle;
+            fileDockPane.IconId = PaneID.Files;
 
             // The history pane docks below the files pane, not beside the folder pane.
-            Pane pane3 = dockingPane.CreatePane(PaneID.FileHistory, dockingPaneFilesWidth, 150, DockingDirection.DockBottomOf, pane2);
-            pane3.Title = Properties.Resources.historyPaneTitle;
-            pane3.IconId = PaneID.FileHistory;
+            Pane historyDockPane = dockingPane.CreatePane(PaneID.FileHistory, dockingPaneFilesWidth, 150, DockingDirection.DockBottomOf, fileDockPane);
+            historyDockPane.Title = Properties.Resources.historyPaneTitle;
+            historyDockPane.IconId = PaneID.FileHistory;
 
             // save the current view as the default
             SaveView("{default}");
@@ -729,17 +729,16 @@ namespace Librarian
             // The SQL Server client provider is used unless the connection string carries a
             // "provider" key.
             string providerName = "System.Data.SqlClient";
-            DbConnectionStringBuilder connectionString = new DbConnectionStringBuilder();
-            connectionString.ConnectionString = connStr;
-            if (connectionString.ContainsKey("provider"))
+            DbConnectionStringBuilder connectionStringBuilder = new DbConnectionStringBuilder();
+            connectionStringBuilder.ConnectionString = connStr;
+            if (connectionStringBuilder.ContainsKey("provider"))
             {
-                providerName = connectionString["provider"].ToString();
+                providerName = connectionStringBuilder["provider"].ToString();
             }
 
             if (providerName != null)
             {
-                DbProviderFactory factory = DbProviderFactories.GetFactory(providerName);
-                DbConnection conn = factory.CreateConnection();
+                DbConnection conn = DbProviderFactories.GetFactory(providerName).CreateConnection();
                 conn.ConnectionString = connStr;
                 return conn;
             }
@@ -781,23 +780,23 @@ namespace Librarian
         /// </summary>
         private void dockingPane_AttachPaneEvent(object sender, _DDockingPaneEvents_AttachPaneEvent e)
         {
-            UserControl uc = null;
+            UserControl paneControl = null;
             switch (e.item.Id)
             {
-                case 1:
-                    uc = DirectoryPane;
+                case PaneID.Folders:
+                    paneControl = DirectoryPane;
                     break;
-                case 2:
-                    uc = FilesPane;
+                case PaneID.Files:
+                    paneControl = FilesPane;
                     break;
-                case 3:
-                    uc = HistoryPane;
+                case PaneID.FileHistory:
+                    paneControl = HistoryPane;
                     break;
             }
-            if (uc != null)
+            if (paneControl != null)
             {
-                uc.Dock = DockStyle.Fill;
-                e.item.Handle = uc.Handle.ToInt32();
+                paneControl.Dock = DockStyle.Fill;
+                e.item.Handle = paneControl.Handle.ToInt32();
             }
         }
         #endregion
@@ -996,8 +995,7 @@ namespace Librarian
         {
             using (ScopedSecurityContext securityContext = new ScopedSecurityContext())
             {
-                bool hasAdminPermission = HasPermission(SecurityPermission.SystemAdministrationRights);
-                if (!hasAdminPermission)
+                if (!HasPermission(SecurityPermission.SystemAdministrationRights))
                     return;
                 if (!VaultActions.CanConnect())
                     return;
@@ -1025,8 +1023,7 @@ namespace Librarian
         {
             using (ScopedSecurityContext securityContext = new ScopedSecurityContext())
             {
-                bool hasAdminPermission = HasPermission(SecurityPermission.SystemAdministrationRights);
-                if (!hasAdminPermission)
+                if (!HasPermission(SecurityPermission.SystemAdministrationRights))
                     return;
                 if (!VaultActions.CanConnect())
                     return;
@@ -1108,28 +1105,27 @@ namespace Librarian
         /// </summary>
         internal static string GetUserNameFormat(VaultItem item)
         {
-            string userNameFormat = string.Empty;
-            GeneralSettings settings = VaultManagerSettings.GeneralSettings;
-            switch (settings.UserNameStyle)
+            string userName = string.Empty;
+            switch (VaultManagerSettings.GeneralSettings.UserNameStyle)
             {
                 case GeneralSettings.DisplayStyle.DomainUsername:
-                    userNameFormat = item.DomainUserName;
+                    userName = item.DomainUserName;
                     break;
                 case GeneralSettings.DisplayStyle.Username:
-                    userNameFormat = item.UserName;
+                    userName = item.UserName;
                     break;
                 case GeneralSettings.DisplayStyle.RealName:
-                    userNameFormat = item.UserDisplayName;
+                    userName = item.UserDisplayName;
                     break;
                 case GeneralSettings.DisplayStyle.UserPrincipalName:
-                    userNameFormat = item.UserPrincipalName;
+                    userName = item.UserPrincipalName;
                     break;
             }
 
-            if (String.IsNullOrEmpty(userNameFormat))
-                userNameFormat = item.DomainUserName;
+            if (String.IsNullOrEmpty(userName))
+                userName = item.DomainUserName;
 
-            return userNameFormat;
+            return userName;
         }
 
         /// <summary>
@@ -1147,15 +1143,15 @@ namespace Librarian
             DataManager.SetRequestedProperties(ItemType.Directory, directoryTemplate);
 
             VaultItem itemTemplate = new VaultItem();
-            foreach (VaultItem.Property enum_val in Enum.GetValues(typeof(VaultItem.Property)))
+            foreach (VaultItem.Property property in Enum.GetValues(typeof(VaultItem.Property)))
             {
-                switch (enum_val)
+                switch (property)
                 {
                     case VaultItem.Property.SerialNo:
                     case VaultItem.Property.TransName:
                         break;
                     default:
-                        itemTemplate[enum_val] = null;
+                        itemTemplate[property] = null;
                         break;
                 }
             }
@@ -1213,10 +1209,10 @@ namespace Librarian
             try
             {
                 Cursor = Cursors.WaitCursor;
-                AboutDialog af = new AboutDialog();
-                af.Title = Identity.Product.Name;
-                af.CollectData();
-                af.ShowDialog(this);
+                AboutDialog aboutDialog = new AboutDialog();
+                aboutDialog.Title = Identity.Product.Name;
+                aboutDialog.CollectData();
+                aboutDialog.ShowDialog(this);
             }
             finally
             {
@@ -1283,9 +1279,9 @@ namespace Librarian
             {
                 //Check if the logged in user has potential for the required permission:
                 //Critical permission for purging items. 
-                List<SecurityPermission> tfp = new List<SecurityPermission>(new SecurityPermission[] { SecurityPermission.SystemAdministrationRights });
+                List<SecurityPermission> requiredPermissions = new List<SecurityPermission>(new SecurityPermission[] { SecurityPermission.SystemAdministrationRights });
                 // The list marks system administration rights as required for this purge.
-                if (!VaultSecurityContext.Instance.HasPermissions(null, 0, 0, null, tfp))
+                if (!VaultSecurityContext.Instance.HasPermissions(null, 0, 0, null, requiredPermissions))
                     return;
 
                 // The user must confirm before the purge task starts. The transaction begun below
@@ -1350,14 +1346,14 @@ namespace Librarian
                 // nothing to paste. Either way the folder check does not apply.
                 if (copySelectionTree == null)
                     return true;
-                string originalParentName = selectedDirectory;
+                string destinationPath = selectedDirectory;
                 string CopySourcePath = copySelectionTree.Name;
 
-                if (!originalParentName.EndsWith("/"))
-                    originalParentName += "/";
-                originalParentName += copySelectionTree.Text;
+                if (!destinationPath.EndsWith("/"))
+                    destinationPath += "/";
+                destinationPath += copySelectionTree.Text;
 
-                return !(originalParentName + "/").StartsWith(CopySourcePath + "/", StringComparison.InvariantCultureIgnoreCase);
+                return !(destinationPath + "/").StartsWith(CopySourcePath + "/", StringComparison.InvariantCultureIgnoreCase);
                 }
             catch
             {
@@ -1620,12 +1616,12 @@ namespace Librarian
             {
                 if (_recentItemList.Count >= VaultManagerForm._recentItemLimit)
                 {
-                    string temp = _recentItemList[0];
-                    _recentItemList.Remove(temp);
+                    string oldestAddress = _recentItemList[0];
+                    _recentItemList.Remove(oldestAddress);
                     // Removing an item of the sorted combo can move its selection to another
                     // item, which must not count as navigation either.
                     _updatingAddressBar = true;
-                    addressComboBox.Items.Remove(temp);
+                    addressComboBox.Items.Remove(oldestAddress);
                     _updatingAddressBar = false;
                 }
                 _recentItemList.Add(address);
@@ -1687,16 +1683,16 @@ namespace Librarian
             addressComboBox.TextUpdate -= new EventHandler(addressComboBox_TextUpdate);
 
             // don't remove root dir from list since it never changes -- just for increased speed
-            AutoCompleteStringCollection acsc = addressComboBox.AutoCompleteCustomSource;
+            AutoCompleteStringCollection customSource = addressComboBox.AutoCompleteCustomSource;
             // The root entry is kept as the first item. The list is cleared only when it holds
             // more than the root.
-            if (acsc.Count > 1)
+            if (customSource.Count > 1)
             {
-                acsc.Clear();
-                acsc.Add(Constants.VaultRootString);
+                customSource.Clear();
+                customSource.Add(Constants.VaultRootString);
             }
             if (list.Count > 0)
-                acsc.AddRange(list.ToArray());
+                customSource.AddRange(list.ToArray());
             addressComboBox.SelectionStart = selectionStart;
             addressComboBox.SelectionLength =
                 (selectionLength == -1) ? (addressComboBox.Text.Length - selectionStart) : selectionLength;
