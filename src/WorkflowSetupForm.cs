@@ -75,9 +75,9 @@ namespace Librarian
                 foreach (FileState state in _fileStates)
                 {
                     _masterStateList.Add(new uFileState(state));
-                    uFileState state2 = new uFileState(state);
-                    _originalMasterListByName.Add(state.Name, state2);
-                    _originalMasterListById.Add(state.Id, state2);
+                    uFileState originalState = new uFileState(state);
+                    _originalMasterListByName.Add(state.Name, originalState);
+                    _originalMasterListById.Add(state.Id, originalState);
                     // Server order, compared with the final list order on OK to decide whether to
                     // send an order change.
                     _originalFileStatesOrder.Add(state.Id);
@@ -416,9 +416,9 @@ namespace Librarian
                     foreach (KeyValuePair<int, uFileState> pair in remainingStates)
                     {
                         int[] previousStates = pair.Value.AllowedPreviousStates;
-                        foreach (int state in previousStates)
+                        foreach (int previousStateId in previousStates)
                         {
-                            if (accessSet.ContainsKey(state))
+                            if (accessSet.ContainsKey(previousStateId))
                             {
                                 accessSet[pair.Key] = pair.Value;
                                 addedToAccessSet.Add(pair.Key);
@@ -437,9 +437,9 @@ namespace Librarian
 
                     // Removal waits until the pass ends, because changing remainingStates while
                     // enumerating it would throw.
-                    foreach(int state in addedToAccessSet)
+                    foreach(int stateId in addedToAccessSet)
                     {
-                        remainingStates.Remove(state);
+                        remainingStates.Remove(stateId);
                     }
                     addedToAccessSet.Clear();
 
@@ -612,15 +612,13 @@ namespace Librarian
 
         private FileState CreateLibraryFileState(uFileState uiFileState)
         {
-            FileState fileState = new FileState(uiFileState.Name,
+            return new FileState(uiFileState.Name,
                 uiFileState.ID,
                 uiFileState.Published,
                 uiFileState.AllowOnAddOrCheckIn,
                 uiFileState.DefaultOnAddAndCheckIn,
                 uiFileState.IsInUse,
                 uiFileState.AllowedPreviousStates);
-
-            return fileState;
         }
 
         /// <summary>
@@ -876,11 +874,11 @@ namespace Librarian
                 List<uFileState> statesNotUsed = new List<uFileState>();
                 if (!VerifyAllStatesAccessible(ref statesNotUsed))
                 {
-                    UnusedStatesForm getMore = new UnusedStatesForm();
-                    getMore.States = statesNotUsed;
+                    UnusedStatesForm unusedStatesForm = new UnusedStatesForm();
+                    unusedStatesForm.States = statesNotUsed;
                     // An OK result returns without posting anything and leaves this dialog open.
                     // Any other result goes on and saves with the unreachable states as they are.
-                    if (getMore.ShowDialog(this) == DialogResult.OK)
+                    if (unusedStatesForm.ShowDialog(this) == DialogResult.OK)
                         return;
                 }
 
@@ -989,11 +987,11 @@ namespace Librarian
                     // keeps processing messages while waiting. The loop ends only when
                     // TaskCompleted sets the event. The AutoResetEvent resets on that wait, so a
                     // later OK starts unsignalled.
-                    int result = (int)WaitHandle.WaitTimeout;
-                    while (result == (int)WaitHandle.WaitTimeout)
+                    int result = WaitHandle.WaitTimeout;
+                    while (result == WaitHandle.WaitTimeout)
                     {
                         result = WaitHandle.WaitAny(_updateWorkflowCompletedWaitHandle, 200, false);
-                        if(result == (int)WaitHandle.WaitTimeout )
+                        if(result == WaitHandle.WaitTimeout )
                         {
                             Application.DoEvents();
                         }
@@ -1138,27 +1136,27 @@ namespace Librarian
             {
                 //// Get the state associated with the previous state item
 
-                uFileState state2 =
+                uFileState previousState =
                     e.Item.Tag as uFileState;
 
                 if (fileStatesListView.SelectedItems.Count > 0)
                 {
                     //// Get the state associated with the currently selected state item
 
-                    uFileState state1 =
+                    uFileState selectedState =
                         fileStatesListView.SelectedItems[0].Tag as uFileState;
 
                     if (e.Item.Checked)
                     {
                         //// If checked then the previous state is valid
 
-                        state1.AddAllowedPreviousState(state2.ID);
+                        selectedState.AddAllowedPreviousState(previousState.ID);
                     }
                     else
                     {
                         //// If unchecked then the previous state is invalid
 
-                        state1.RemoveAllowedPreviousState(state2.ID);
+                        selectedState.RemoveAllowedPreviousState(previousState.ID);
                     }
                 }
             }
@@ -1182,27 +1180,27 @@ namespace Librarian
             {
                 //// Get the state associated with the subsequent state item
 
-                uFileState state1 =
+                uFileState subsequentState =
                     e.Item.Tag as uFileState;
 
                 if (fileStatesListView.SelectedItems.Count > 0)
                 {
                     //// Get the state associated with the currently selected state item
 
-                    uFileState state2 =
+                    uFileState selectedState =
                         fileStatesListView.SelectedItems[0].Tag as uFileState;
 
                     if (e.Item.Checked)
                     {
                         //// If checked then the previous state is valid
 
-                        state1.AddAllowedPreviousState(state2.ID);
+                        subsequentState.AddAllowedPreviousState(selectedState.ID);
                     }
                     else
                     {
                         //// If unchecked then the previous state is invalid
 
-                        state1.RemoveAllowedPreviousState(state2.ID);
+                        subsequentState.RemoveAllowedPreviousState(selectedState.ID);
                     }
                 }
             }
