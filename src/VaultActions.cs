@@ -398,9 +398,9 @@ namespace Librarian
                 Vault.Put(libraryFile, item);
 
                 currentFileCount++;
-                // Integer division runs before the cast, so with 3 files the progress goes 33, 66,
+                // The division is integer division, so with 3 files the progress goes 33, 66,
                 // 100. It reaches 100 only after the last file.
-                int progressPercent = (int)(100 * currentFileCount / fileMap.Keys.Count);
+                int progressPercent = 100 * currentFileCount / fileMap.Keys.Count;
                 string progressMessage = string.Format(Properties.Resources.progressMessage, currentFileCount, fileMap.Keys.Count);
                 task.ReportProgress(progressPercent, progressMessage);
             }
@@ -497,7 +497,7 @@ namespace Librarian
                             break;
                     }
                     currentFileCount++;
-                    int progressPercent = (int)(100 * currentFileCount / totalFileCount);
+                    int progressPercent = 100 * currentFileCount / totalFileCount;
                     string progressMessage = string.Format(Properties.Resources.progressMessage, currentFileCount, totalFileCount);
                     task.ReportProgress(progressPercent, progressMessage);
                 }
@@ -537,7 +537,7 @@ namespace Librarian
 
 
                 currentFileCount++;
-                int progressPercent = (int)(100 * currentFileCount / totalFileCount);
+                int progressPercent = 100 * currentFileCount / totalFileCount;
                 string progressMessage = string.Format(Properties.Resources.progressMessage, currentFileCount, totalFileCount);
                 task.ReportProgress(progressPercent, progressMessage);
 
@@ -616,7 +616,7 @@ namespace Librarian
                     Vault.Copy(vaultItem.Path, destinationFolder, comment);
 
                     currentFileCount++;
-                    int progressPercent = (int)(100 * currentFileCount / totalFileCount);
+                    int progressPercent = 100 * currentFileCount / totalFileCount;
                     string progressMessage = string.Format(Properties.Resources.progressMessage, currentFileCount, totalFileCount);
                     task.ReportProgress(progressPercent, progressMessage);
                 }
@@ -656,14 +656,14 @@ namespace Librarian
             Vault.Copy(sourceDirectory, destinationFolder, comment);
         }
 
-        public static void Move(string item, string destinationFolder, TaskCompletedEventHandler handler)
+        public static void Move(string itemPath, string destinationFolder, TaskCompletedEventHandler handler)
         {
             List<VaultItem> items = new List<VaultItem>();
             VaultItem vaultItem = new VaultItem();
-            vaultItem.Path = item;
+            vaultItem.Path = itemPath;
             // The name comes from Path.GetFileName, which splits on "/" as well as "\", so a vault
             // path yields its last segment.
-            vaultItem.Name = Path.GetFileName(item);
+            vaultItem.Name = Path.GetFileName(itemPath);
             items.Add(vaultItem);
             Move(items, destinationFolder, handler);
         }
@@ -717,7 +717,7 @@ namespace Librarian
                 }
 
                 currentFileCount++;
-                int progressPercent = (int)(100 * currentFileCount / totalFileCount);
+                int progressPercent = 100 * currentFileCount / totalFileCount;
                 string progressMessage = string.Format(Properties.Resources.progressMessage, currentFileCount, totalFileCount);
                 task.ReportProgress(progressPercent, progressMessage);
             }
@@ -778,8 +778,7 @@ namespace Librarian
 
         public static bool FileExists(string vaultDirectory, string fileName)
         {
-            string vaultFile = VaultPath.Combine(vaultDirectory, fileName);
-            return FileExists(vaultFile);
+            return FileExists(VaultPath.Combine(vaultDirectory, fileName));
         }
         public static bool FileExists(string vaultFile)
         {
@@ -791,7 +790,7 @@ namespace Librarian
         /// items found during the recursive search are dropped, but their contents are still
         /// listed.
         /// </summary>
-        static Action<List<string>, string[]> foo = new Action<List<string>, string[]>(
+        static Action<List<string>, string[]> addVisiblePaths = new Action<List<string>, string[]>(
             (List<string> output, string[] input) => {
                         FileInfo info;
                         foreach (string s in input)
@@ -813,9 +812,9 @@ namespace Librarian
             folders = new List<string>(); 
 
             // Bound to members defined above
-            foo(files, System.IO.Directory.GetFiles(directory, "*", System.IO.SearchOption.AllDirectories));
+            addVisiblePaths(files, System.IO.Directory.GetFiles(directory, "*", System.IO.SearchOption.AllDirectories));
             // Every nested subfolder is listed, so empty folders can be recreated in the library.
-            foo(folders, System.IO.Directory.GetDirectories(directory, "*", System.IO.SearchOption.AllDirectories));
+            addVisiblePaths(folders, System.IO.Directory.GetDirectories(directory, "*", System.IO.SearchOption.AllDirectories));
 
             // Add top level folder
             folders.Add(directory);

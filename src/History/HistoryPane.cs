@@ -403,15 +403,15 @@ namespace Librarian.History
       {
         // A non-empty file clears with a progress message and then refreshes. A null or empty file
         // only clears, and nothing is fetched.
-        bool clear = !string.IsNullOrEmpty(file);
+        bool hasFile = !string.IsNullOrEmpty(file);
 
         // ClearHistory sets _currentFile to empty, so the new path must be assigned after it. The
         // history path is set on the DataManager before RefreshView fetches anything.
-        ClearHistory(clear);
+        ClearHistory(hasFile);
         DataManager.SetHistoryPath(file);
         _currentFile = file;
 
-        if (clear)
+        if (hasFile)
         {
           RefreshView();
         }
@@ -460,11 +460,11 @@ namespace Librarian.History
         return;
       }
 
-      foreach (RefreshItem<VaultItem> e in change.Items)
+      foreach (RefreshItem<VaultItem> refreshItem in change.Items)
       {
-        if (e.ChangeType != ChangeType.Cleared)
+        if (refreshItem.ChangeType != ChangeType.Cleared)
         {
-          VaultItem properties = e.Data;
+          VaultItem properties = refreshItem.Data;
           string path = GetTransactionPath(properties);
 
           // Records are keyed by the transaction path built in GetTransactionPath. A known record
@@ -683,9 +683,7 @@ namespace Librarian.History
             saveDlg.SaveViewSettings("Librarian Files");
             saveDlg.SavePathSettings("Librarian Files");
 
-            string destFile = saveDlg.FileName;
-
-            Vault.Get(path, destFile);
+            Vault.Get(path, saveDlg.FileName);
           }
         }
         catch (Exception ex)
@@ -724,9 +722,9 @@ namespace Librarian.History
       using (new ScopedSecurityContext(ScopedSecurityContext.UISuppression.Suppress))
       {
         // Rollback enabled when a different revision is selected
-        bool getRevisionEnabled = historyReportControl.Records.Count > 1 && (CurrentSelection.Revision != _latestRevision);
-        historyMenu_Rollback.Enabled = getRevisionEnabled;
-        toolStripSeparatorRollback.Enabled = getRevisionEnabled;
+        bool rollbackEnabled = historyReportControl.Records.Count > 1 && (CurrentSelection.Revision != _latestRevision);
+        historyMenu_Rollback.Enabled = rollbackEnabled;
+        toolStripSeparatorRollback.Enabled = rollbackEnabled;
 
         // Change state enabled for all files at least till current revision.
         bool changeStateEnabled = Actions.ShowChangeFileStateMenuItem(CurrentSelection);
@@ -803,14 +801,14 @@ namespace Librarian.History
         // The comment is set on the selected item, while the Put sends a new VaultItem that
         // carries only the comment.
         properties.Comment = submitForm.Comments;
-        VaultItem p = new VaultItem();
-        p.Comment = submitForm.Comments;
+        VaultItem commentItem = new VaultItem();
+        commentItem.Comment = submitForm.Comments;
 
         using (new ScopedSecurityContext())
         {
           // Add uses "?r" with the revision, while edit uses "?t" with the transaction; each
           // string is passed to Vault.Put as built.
-          Vault.Put(properties.Path + "?r" + properties.Revision, p);
+          Vault.Put(properties.Path + "?r" + properties.Revision, commentItem);
         }
         RefreshView();
         UpdateFilePane();
@@ -841,9 +839,9 @@ namespace Librarian.History
         }
         try
         {
-          VaultItem p = new VaultItem();
-          p.Comment = submitForm.Comments;
-          Vault.Put(properties.Path + "?t" + properties.Transaction, p);
+          VaultItem commentItem = new VaultItem();
+          commentItem.Comment = submitForm.Comments;
+          Vault.Put(properties.Path + "?t" + properties.Transaction, commentItem);
           RefreshView();
           UpdateFilePane();
         }
