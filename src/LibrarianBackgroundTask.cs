@@ -144,17 +144,15 @@ namespace Librarian
 				if(_enableCancel)
 					_progressForm.Cancel += new EventHandler(_progressForm_Cancel);
 
-				TimerCallback del = new TimerCallback(OnTimer);
-				// One-shot timer: a period of -1 stops it repeating, so the dialog is offered
+				// One-shot timer: an infinite period stops it repeating, so the dialog is offered
 				// once, after the delay in milliseconds.
-				_timer = new System.Threading.Timer(del, null, _progressFormDelay, -1);
+				_timer = new System.Threading.Timer(new TimerCallback(OnTimer), null, _progressFormDelay, Timeout.Infinite);
 			}
 
             if(_applyMessageFilter)
                 AppMessageFilter.Enabled = true;
 
-            ThreadStart ts = new ThreadStart(Run);
-			Thread thread = new Thread(ts);
+			Thread thread = new Thread(new ThreadStart(Run));
 			thread.IsBackground = true;
 			thread.Start();
 		}

@@ -108,12 +108,12 @@ namespace Librarian
         /// <returns>True for success, false otherwise</returns>
         public static bool LoadViewProperties(String viewName, String keyName, PropExchange propExchange)
         {
-            string str;
+            string value;
             // When nothing is stored, propExchange is left untouched so the control keeps its own
             // layout.
-            if (LoadViewString(viewName, keyName, out str))
+            if (LoadViewString(viewName, keyName, out value))
             {
-                propExchange.Value = str;
+                propExchange.Value = value;
                 return true;
             }
             return false;
@@ -129,8 +129,7 @@ namespace Librarian
         {
             // Stored as the text form of the exchanged value; the load overloads feed that same
             // string back in.
-            String value = propExchange.Value.ToString();
-            SaveViewString(viewName, keyName, value);
+            SaveViewString(viewName, keyName, propExchange.Value.ToString());
         }
 
         /// <summary>
@@ -142,10 +141,10 @@ namespace Librarian
         /// <returns>True for success, false otherwise</returns>
         public static bool LoadViewProperties(String viewName, String keyName, XtremeDockingPane.PropExchange propExchange)
         {
-            string str;
-            if (LoadViewString(viewName, keyName, out str))
+            string value;
+            if (LoadViewString(viewName, keyName, out value))
             {
-                propExchange.Value = str;
+                propExchange.Value = value;
                 return true;
             }
             return false;
@@ -159,8 +158,7 @@ namespace Librarian
         /// <param name="propExchange">To be read value</param>
         public static void SaveViewProperties(String viewName, String keyName, XtremeDockingPane.PropExchange propExchange)
         {
-            String value = propExchange.Value.ToString();
-            SaveViewString(viewName, keyName, value);
+            SaveViewString(viewName, keyName, propExchange.Value.ToString());
         }
     }
 }
