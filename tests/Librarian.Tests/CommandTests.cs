@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxXtremeReportControl;
 using Seagull.Librarian;
@@ -139,21 +138,13 @@ namespace Librarian.Tests
             TreeNode node = Node(folder);
             node.EnsureVisible();
             System.Drawing.Point point = Tree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 5, node.Bounds.Y + 5));
-            Call(Form.DirectoryPane, "directoryTreeView_DragOver", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, DragDropEffects.None));
-            Call(Form.DirectoryPane, "directoryTreeView_DragDrop", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, effect));
+            Ui.Call(Form.DirectoryPane, "directoryTreeView_DragOver", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, DragDropEffects.None));
+            Ui.Call(Form.DirectoryPane, "directoryTreeView_DragDrop", Tree, new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.All, effect));
         }
 
         protected static string VaultPath(string folder, string name)
         {
             return folder.EndsWith("/") ? folder + name : folder + "/" + name;
-        }
-
-        /// <summary>
-        /// Runs a private handler of a pane or of the main window, as its menu item or key would.
-        /// </summary>
-        protected static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
         }
 
         /// <summary>
@@ -321,19 +312,19 @@ namespace Librarian.Tests
             WaitFor(() => Vault.Exists(Root + "A/B"));
 
             SelectFiles(Root, "a.txt");
-            Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
+            Ui.Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
             DragOnto(Root + "A", data, 1, DragDropEffects.Move);
             WaitFor(() => Vault.Exists(Root + "A/a.txt"));
             AxReportControl list = Ui.Field<AxReportControl>(Form.FilesPane, "fileReportControl");
             WaitFor(() => !list.Rows.Any(r => (string)r.Record.Tag == Root + "a.txt"));
 
             SelectFiles(Root, "b.txt");
-            Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
+            Ui.Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
             DragOnto(Root + "A", data, 1 | 8, DragDropEffects.Copy);
             WaitFor(() => Vault.Exists(Root + "A/b.txt"));
 
             SelectFiles(Root, "b.txt");
-            Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
+            Ui.Call(Form.FilesPane, "fileReportControl_BeginDrag", null, null);
             DragOnto(Root + "A/B", data, 2, DragDropEffects.All);
             ContextMenuStrip menu = Ui.Field<ContextMenuStrip>(Form.DirectoryPane, "dragAndDropMenu");
             Assert.True(menu.Visible);
@@ -375,7 +366,7 @@ namespace Librarian.Tests
                         Form shown = null;
                         Click("cancelButton", dialog => shown = dialog);
                         foreach (string step in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
-                            Call(file.DropDown, step, mouse);
+                            Ui.Call(file.DropDown, step, mouse);
                         Assert.IsType<PropertyForm>(shown);
                     }
                     file.HideDropDown();
@@ -399,7 +390,7 @@ namespace Librarian.Tests
             Open();
             Click("okButton");
 
-            Call(Form, "purgeDeletedFilesToolStripMenuItem_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form, "purgeDeletedFilesToolStripMenuItem_Click");
 
             WaitFor(() => !Vault.Exists(Root + "A/a.txt") && !Vault.Exists(Root + "b.txt"));
             Assert.True(Vault.Exists(Root + "c.txt"));

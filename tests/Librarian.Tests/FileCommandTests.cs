@@ -16,7 +16,7 @@ namespace Librarian.Tests
     {
         private void Menu(string handler)
         {
-            Call(Form.FilesPane, handler, null, EventArgs.Empty);
+            Ui.Invoke(Form.FilesPane, handler);
         }
 
         private static bool IsLocked(string path)
@@ -243,8 +243,8 @@ namespace Librarian.Tests
             ChooseFile(Local, "h1.txt");
             UseTestOpener();
 
-            Call(Form.HistoryPane, "historyMenu_GetRevision_Click", null, EventArgs.Empty);
-            Call(Form.HistoryPane, "historyMenu_Open_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form.HistoryPane, "historyMenu_GetRevision_Click");
+            Ui.Invoke(Form.HistoryPane, "historyMenu_Open_Click");
 
             Assert.Equal("one", File.ReadAllText(Path.Combine(Local, "h1.txt")));
             Assert.Equal("one", File.ReadAllText(System.IO.Directory.GetFiles(Path.Combine(Path.GetTempPath(), "VaultManager"), "open-revision.txt", SearchOption.AllDirectories).Single()));
@@ -259,12 +259,12 @@ namespace Librarian.Tests
             SelectHistory("h.txt", 1, "Added");
             Submit("on one");
 
-            Call(Form.HistoryPane, "historyMenu_AddComment_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form.HistoryPane, "historyMenu_AddComment_Click");
 
             Assert.Equal("on one", Vault.Get(Root + "h.txt?1", VaultItem.Property.Comment).Comment);
             SelectHistory("h.txt", 2, "Checked In");
             Submit("edited");
-            Call(Form.HistoryPane, "historyMenu_EditComment_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form.HistoryPane, "historyMenu_EditComment_Click");
             SelectHistory("h.txt", 2, "Checked In");
             WaitFor(() => Form.HistoryPane.CurrentSelection.Comment == "edited");
         }
@@ -278,7 +278,7 @@ namespace Librarian.Tests
             SelectHistory("h.txt", 1, "Added");
             AxReportControl list = Ui.Field<AxReportControl>(Form.HistoryPane, "historyReportControl");
             ContextMenuStrip menu = Ui.Field<ContextMenuStrip>(Form.HistoryPane, "historyMenu");
-            Action rightClick = () => Call(Ui.Field<object>(Form.HistoryPane, "_reportHelper"), "control_ContextMenuRequested", list,
+            Action rightClick = () => Ui.Call(Ui.Field<object>(Form.HistoryPane, "_reportHelper"), "control_ContextMenuRequested", list,
                 new _DReportControlEvents_ContextMenuEvent { x = 10, y = 10 });
 
             rightClick();
@@ -309,7 +309,7 @@ namespace Librarian.Tests
             Menu("fileMenu_Properties_Click");
             Assert.Equal(new[] { "2", "h.txt" }, new[] { shown["Revision"], shown["name box"] });
             Click("okButton", read);
-            Call(Form.HistoryPane, "historyMenu_Properties_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form.HistoryPane, "historyMenu_Properties_Click");
             Assert.Equal(new[] { "1", Root + "h.txt", "h.txt" }, new[] { shown["Revision"], shown["Path"], shown["name box"] });
         }
     }

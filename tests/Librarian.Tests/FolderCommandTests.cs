@@ -65,10 +65,10 @@ namespace Librarian.Tests
             Vault.MakeDirectory(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 1));
             Vault.Delete(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 1));
             Open();
-            Call(Form.DirectoryPane, "directoryMenu_CreateDirectory_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form.DirectoryPane, "directoryMenu_CreateDirectory_Click");
             TreeNode node = Form.DirectoryPane.CurrentSelected.Nodes.Find(Root + string.Format(Properties.Resources.newFolderNameWithNumber, 2), false)[0];
 
-            Call(Form.DirectoryPane, "directoryTreeView_AfterLabelEdit", Tree, new NodeLabelEditEventArgs(node, null));
+            Ui.Call(Form.DirectoryPane, "directoryTreeView_AfterLabelEdit", Tree, new NodeLabelEditEventArgs(node, null));
 
             Assert.True(Vault.Exists(node.Name));
         }
@@ -110,7 +110,7 @@ namespace Librarian.Tests
             Form.DirectoryPane.UndeleteDirectory();
             SelectNode(Root + "Gone");
             Click("okButton");
-            Call(Form.DirectoryPane, "directoryMenuPurge_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form.DirectoryPane, "directoryMenuPurge_Click");
 
             Assert.False(Vault.Get(Root + "Back", VaultItem.Property.Deleted).IsDeleted);
             Assert.False(Vault.Exists(Root + "Gone"));
@@ -124,7 +124,7 @@ namespace Librarian.Tests
             SelectNode(Root + "Old");
             Click("okButton", properties => Find<TextBox>(properties, "nameBox").Text = "New");
 
-            Call(Form.DirectoryPane, "propertiesToolStripMenuItem_Click", null, EventArgs.Empty);
+            Ui.Invoke(Form.DirectoryPane, "propertiesToolStripMenuItem_Click");
 
             Assert.True(Vault.Exists(Root + "New"));
             Node(Root + "New");

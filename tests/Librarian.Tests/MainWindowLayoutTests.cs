@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxXtremeDockingPane;
 using Seagull.Librarian.Core;
@@ -14,18 +13,13 @@ namespace Librarian.Tests
     {
         private const string TestView = "MainWindowLayoutTests";
 
-        private static void Invoke(VaultManagerForm form, string handler, object sender, EventArgs e)
-        {
-            typeof(VaultManagerForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { sender, e });
-        }
-
         /// <summary>
         /// Opens the View menu as the user does (its DropDownOpening sets the pane checks), then
         /// clicks the item.
         /// </summary>
         private static void ClickViewItem(VaultManagerForm form, string item)
         {
-            Invoke(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
+            Ui.Call(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
             Ui.Field<ToolStripMenuItem>(form, item).PerformClick();
         }
 
@@ -36,7 +30,7 @@ namespace Librarian.Tests
         {
             ToolStripComboBox box = Ui.Field<ToolStripComboBox>(form, "addressComboBox");
             box.Text = address;
-            Invoke(form, "addressComboBox_KeyDown", box, new KeyEventArgs(Keys.Return));
+            Ui.Call(form, "addressComboBox_KeyDown", box, new KeyEventArgs(Keys.Return));
             ProgramFixture.DoEvents(100);
         }
 
@@ -97,7 +91,7 @@ namespace Librarian.Tests
                     Assert.True(form.ShowDeletedItems);
                     Assert.True(Ui.Field<ToolStripMenuItem>(form, "vaultMenu_View_ShowDeletedItemsToolStripMenuItem").Checked);
                     Assert.Equal(Properties.Resources.historyPaneTitle, history.Title);
-                    Invoke(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
+                    Ui.Call(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
                     Assert.False(historyItem.Checked);
 
                     // Reopened from the menu, the same pane shows its control again.

@@ -115,7 +115,7 @@ namespace Librarian.Tests
                 CheckItem(dialog, "allowablePreviousStatesListView", "Draft", false);
                 SelectState(dialog, "Review");
                 CheckItem(dialog, "allowableSubsequentStatesListView", "Draft", false);
-                Call(Find<ListView>(dialog, "fileStatesListView"), "OnDragEnter", outside);
+                Ui.Call(Find<ListView>(dialog, "fileStatesListView"), "OnDragEnter", outside);
 
                 ChooseFile(Local, "workflow");
                 Find<Button>(dialog, "exportButton").PerformClick();
@@ -343,7 +343,7 @@ namespace Librarian.Tests
             Control items = Ui.Field<Control>(Find<ListView>(dialog, "fileStatesListView"), "item_control");
             TextBox edit = Ui.Field<TextBox>(items, "edit_text_box");
             edit.Text = name;
-            Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+            Ui.Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Enter));
             SelectState(dialog, name);
         }
 

@@ -128,8 +128,7 @@ namespace Librarian.Tests
                 form.SuppressUpdate(true);
                 Vault.MakeDirectory("vault://Flooded");
                 List<RefreshChanges> polled = Enumerable.Range(0, 13).Select(i => form.DataManager.FullRefresh()).ToList();
-                MethodInfo refreshed = typeof(VaultManagerForm).GetMethod("_dataManager_Refreshed", BindingFlags.NonPublic | BindingFlags.Instance);
-                Task flood = Task.Run(() => polled.ForEach(changes => refreshed.Invoke(form, new object[] { form.DataManager, changes, null })));
+                Task flood = Task.Run(() => polled.ForEach(changes => Ui.Call(form, "_dataManager_Refreshed", form.DataManager, changes, null)));
                 ProgramFixture.WaitFor(() => flood.IsCompleted);
                 flood.Wait();
                 ProgramFixture.DoEvents(200);
@@ -260,7 +259,15 @@ namespace Librarian.Tests
 
         public static void Invoke(object owner, string handler)
         {
-            owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { null, EventArgs.Empty });
+            Call(owner, handler, null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Runs a private handler of a pane or of the main window, as its menu item or key would.
+        /// </summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
         }
 
         public static List<string> Folders(VaultManagerForm form)

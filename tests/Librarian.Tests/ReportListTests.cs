@@ -130,7 +130,7 @@ namespace Librarian.Tests
 
                     ListView view = list.Controls.OfType<ListView>().Single();
                     view.Columns[1].Width = 150;
-                    InvokeListView(view, "OnColumnReordered", new ColumnReorderedEventArgs(0, 2, view.Columns[0]));
+                    Ui.Call(view, "OnColumnReordered", new ColumnReorderedEventArgs(0, 2, view.Columns[0]));
                     ProgramFixture.DoEvents(100);
                     ClickHeader(list, 1);
                     int[] order = list.Columns.Select(c => c.ItemIndex).ToArray();
@@ -325,13 +325,8 @@ namespace Librarian.Tests
         /// </summary>
         private static void ClickHeader(AxReportControl list, int position)
         {
-            InvokeListView(list.Controls.OfType<ListView>().Single(), "OnColumnClick", new ColumnClickEventArgs(position));
+            Ui.Call(list.Controls.OfType<ListView>().Single(), "OnColumnClick", new ColumnClickEventArgs(position));
             ProgramFixture.DoEvents(100);
-        }
-
-        private static void InvokeListView(ListView view, string method, EventArgs e)
-        {
-            typeof(ListView).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { e });
         }
 
         /// <summary>
@@ -350,7 +345,7 @@ namespace Librarian.Tests
         /// </summary>
         private static void Press(TextBox box, Keys key)
         {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(key) });
+            Ui.Call(box, "OnKeyDown", new KeyEventArgs(key));
         }
 
         /// <summary>

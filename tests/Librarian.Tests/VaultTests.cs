@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Principal;
 using System.Windows.Forms;
 using Seagull.Librarian;
@@ -126,7 +125,7 @@ namespace Librarian.Tests
                 TreeView tree = Ui.Field<TreeView>(form.DirectoryPane, "directoryTreeView");
                 tree.SelectedNode = null;
                 foreach (Keys key in new[] { Keys.F2, Keys.Apps })
-                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new KeyEventArgs(key) });
+                    Ui.Call(tree, "OnKeyDown", new KeyEventArgs(key));
                 Assert.True(form.DirectoryPane.SelectDirectory("vault://Old"));
                 form.DirectoryPane.RenameSelectedDirectory(false);
                 Ui.EditLabel(form, "New");
