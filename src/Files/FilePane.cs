@@ -1995,7 +1995,7 @@ namespace Librarian.Files
 			CopyPasteTracker.Operation = CopyPasteTracker.OperationType.None;
 
 			// Paint dimmed icons in
-			if (args[0] != null)
+			if (ex == null && args[0] != null)
 			{
 				List<VaultItem> changedFiles = args[0] as List<VaultItem>;
 				foreach (VaultItem thisVaultItem in changedFiles)

@@ -235,15 +235,25 @@ namespace Librarian.Tests
             Form.FilesPane.editMenu_Cut_Click(null, EventArgs.Empty);
             SelectNode(Root + "B");
             Form.FilesPane.editMenu_Paste_Click(null, EventArgs.Empty);
-            WaitFor(() => Vault.Exists(Root + "B/a.txt"));
+            WaitFor(() => Vault.Exists(Root + "B/a.txt") && CopyPasteTracker.Object == null);
 
             SelectFiles(Root + "A", "b.txt");
             Form.FilesPane.editMenu_Copy_Click(null, EventArgs.Empty);
             SelectNode(Root + "B");
             Form.FilesPane.editMenu_Paste_Click(null, EventArgs.Empty);
-            WaitFor(() => Vault.Exists(Root + "B/b.txt"));
+            WaitFor(() => Vault.Exists(Root + "B/b.txt") && CopyPasteTracker.Object == null);
 
             Assert.Equal(new[] { false, true }, new[] { Vault.Exists(Root + "A/a.txt"), Vault.Exists(Root + "A/b.txt") });
+
+            // A name already taken is refused, and the pane still holds the folder's own files alone.
+            SelectFiles(Root + "A", "b.txt");
+            Form.FilesPane.editMenu_Copy_Click(null, EventArgs.Empty);
+            SelectFiles(Root + "B", "b.txt");
+            Click("OK");
+            Form.FilesPane.editMenu_Paste_Click(null, EventArgs.Empty);
+            WaitFor(() => CopyPasteTracker.Object == null);
+            AxReportControl list = Ui.Field<AxReportControl>(Form.FilesPane, "fileReportControl");
+            Assert.Equal(new[] { Root + "B/a.txt", Root + "B/b.txt" }, list.Records.Select(r => (string)r.Tag).OrderBy(t => t));
         }
 
         [Fact]
