@@ -252,8 +252,7 @@ namespace Librarian.Tests
             Click("OK");
             Form.FilesPane.editMenu_Paste_Click(null, EventArgs.Empty);
             WaitFor(() => CopyPasteTracker.Object == null);
-            AxReportControl list = Ui.Field<AxReportControl>(Form.FilesPane, "fileReportControl");
-            Assert.Equal(new[] { Root + "B/a.txt", Root + "B/b.txt" }, list.Records.Select(r => (string)r.Tag).OrderBy(t => t));
+            Assert.Equal(new[] { Root + "B/a.txt", Root + "B/b.txt" }, Ui.Files(Form).OrderBy(t => t));
         }
 
         [Fact]
