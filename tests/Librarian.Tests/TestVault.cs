@@ -43,7 +43,9 @@ namespace Librarian.Tests
         /// <summary>
         /// ConfigurationManager.AppSettings is read-only at run time, and the vault reads its
         /// setting from the process's configuration file each time it connects, so the setting is
-        /// written to that file.
+        /// written to that file. It is saved beside it and then put in its place: a task of the test
+        /// before may still be reading the file, and Mono, writing over a file open for reading,
+        /// empties it and then fails.
         /// </summary>
         private static void SetSetting(string value)
         {
@@ -51,7 +53,9 @@ namespace Librarian.Tests
             configuration.AppSettings.Settings.Remove(SettingKey);
             if (value != null)
                 configuration.AppSettings.Settings.Add(SettingKey, value);
-            configuration.Save(ConfigurationSaveMode.Minimal, true);
+            string saved = configuration.FilePath + ".new";
+            configuration.SaveAs(saved, ConfigurationSaveMode.Minimal, true);
+            File.Replace(saved, configuration.FilePath, null);
         }
     }
 }
