@@ -19,7 +19,7 @@ namespace Librarian.Tests
         /// </summary>
         private static void ClickViewItem(VaultManagerForm form, string item)
         {
-            Ui.Call(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
+            Ui.Invoke(form, "vaultMenu_View_DropDownOpening");
             Ui.Field<ToolStripMenuItem>(form, item).PerformClick();
         }
 
@@ -91,7 +91,7 @@ namespace Librarian.Tests
                     Assert.True(form.ShowDeletedItems);
                     Assert.True(Ui.Field<ToolStripMenuItem>(form, "vaultMenu_View_ShowDeletedItemsToolStripMenuItem").Checked);
                     Assert.Equal(Properties.Resources.historyPaneTitle, history.Title);
-                    Ui.Call(form, "vaultMenu_View_DropDownOpening", null, EventArgs.Empty);
+                    Ui.Invoke(form, "vaultMenu_View_DropDownOpening");
                     Assert.False(historyItem.Checked);
 
                     // Reopened from the menu, the same pane shows its control again.
