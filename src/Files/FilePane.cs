@@ -2000,7 +2000,8 @@ namespace Librarian.Files
 				List<VaultItem> changedFiles = args[0] as List<VaultItem>;
 				foreach (VaultItem thisVaultItem in changedFiles)
 				{
-					UpdateFile(thisVaultItem);
+					if (_reportHelper.FindRecord(thisVaultItem.Path) != null)
+						UpdateFile(thisVaultItem);
 				}
 			}
 		}

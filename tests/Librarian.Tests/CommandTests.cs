@@ -253,6 +253,19 @@ namespace Librarian.Tests
             Form.FilesPane.editMenu_Paste_Click(null, EventArgs.Empty);
             WaitFor(() => CopyPasteTracker.Object == null);
             Assert.Equal(new[] { Root + "B/a.txt", Root + "B/b.txt" }, Ui.Files(Form).OrderBy(t => t));
+
+            // A cut onto a name already taken is set aside, and so is a cut pasted back into its own
+            // folder, whose row is drawn undimmed again.
+            SelectFiles(Root + "A", "b.txt");
+            Form.FilesPane.editMenu_Cut_Click(null, EventArgs.Empty);
+            SelectFiles(Root + "B", "a.txt");
+            Form.FilesPane.editMenu_Paste_Click(null, EventArgs.Empty);
+            WaitFor(() => CopyPasteTracker.Object == null);
+            Assert.Equal(new[] { Root + "B/a.txt", Root + "B/b.txt" }, Ui.Files(Form).OrderBy(t => t));
+            Form.FilesPane.editMenu_Cut_Click(null, EventArgs.Empty);
+            Form.FilesPane.editMenu_Paste_Click(null, EventArgs.Empty);
+            WaitFor(() => CopyPasteTracker.Object == null);
+            Assert.False(IsDimmed(Root + "B/a.txt"));
         }
 
         [Fact]
